@@ -1,0 +1,22 @@
+namespace QuavoZa.Communication.Logging
+{
+	/// <summary>
+	/// Levels:
+	/// 0       OFF
+	/// 1       SEVERE
+	/// 2       FATAL
+	/// 3       ERROR
+	/// 4       USER
+	/// 5       WARN
+	/// 6       INFO
+	/// 7       DEBUG
+	/// 8       TRACE
+	/// </summary>
+	public class QuavoZaLogConfig
+	{
+		/// <summary>
+		/// A plain settable int with no range check; 0 turns logging off.
+		/// </summary>
+		public int Level { get; set; }
+	}
+}

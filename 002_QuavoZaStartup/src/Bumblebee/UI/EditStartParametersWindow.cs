@@ -1,0 +1,283 @@
+using QuavoZa.Startup.Bumblebee.CommandLineStuff;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace QuavoZa.Startup.Bumblebee.UI
+{
+    /// <summary>
+    /// Dialog with one editor per start option of the given object. Edited values are written back
+    /// only when OK succeeds.
+    /// </summary>
+    public class EditStartParametersWindow : BaseForm
+    {
+        private object _startParameters;
+        private IContainer components;
+        private Panel panel1;
+        private LauncherButton launcherButton1;
+        private Label label1;
+        private LauncherButton launcherButton2;
+        private Label lblversion;
+
+        public EditStartParametersWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Edits are written straight into startParameters on OK, so the caller sees them on the
+        /// same object.
+        /// </summary>
+        public EditStartParametersWindow(object startParameters)
+        {
+            InitializeComponent();
+            _startParameters = startParameters;
+            var cap = StartupTranslator.GetText("{<Edit>} start parameters¤");
+            this.Text = cap;
+            LabelHelper.SetTextAndStyle(label1, cap, LabelHelper.LabelStyleEnum.Header1);
+            LabelHelper.SetTextAndStyle(lblversion, Assembly.GetExecutingAssembly().GetName().Version.ToString(),
+                LabelHelper.LabelStyleEnum.Text);
+            launcherButton1.Caption = StartupTranslator.GetText("{<Cancel>}¤").ToUpper();
+            launcherButton1.TextAlignment = HorizontalAlignment.Center;
+            launcherButton1.Click += (s, e) => Close();
+            launcherButton2.Caption = StartupTranslator.GetText("{<OK>}¤").ToUpper();
+            launcherButton2.TextAlignment = HorizontalAlignment.Center;
+            launcherButton2.Click += (s, e) => CommitAndClose();
+            this.AcceptButton = launcherButton2;
+            // Clicking the header rebuilds the editors from the object's current values, which
+            // throws away unsaved edits.
+            label1.Click += (s, e) => FillEditors();
+            FillEditors();
+            // This is set last, so any close other than a successful OK, including the window's
+            // close box, reports a cancel.
+            WasCanceled = true;
+        }
+
+        public bool WasCanceled { get; private set; }
+
+        /// <summary>
+        /// The new controls are collected first and the panel is cleared only afterwards, so the
+        /// panel is swapped in one step. i is the running top offset and starts at 1. Options are
+        /// sorted by description, and Help is never shown.
+        /// </summary>
+        private void FillEditors()
+        {
+            var i = 1;
+            List<Control> addedControls = new List<Control>();
+            foreach (var item in CommandLineParser.GetPropertiesWithAttribute(_startParameters)
+                .Where((x) => x.Key.Name != "Help")
+                .OrderBy((x) => x.Value.Description).ToArray())
+            {
+                addedControls.AddRange(GetControls(_startParameters, item.Key, item.Value, 0, panel1.Width - 100, ref i));
+            }
+            panel1.Controls.Clear();
+            panel1.Controls.AddRange(addedControls.ToArray());
+        }
+
+        /// <summary>
+        /// Each editor's Tag holds an Action that writes its value back. Read-only properties get a
+        /// disabled editor and no Tag, so the commit skips them. top moves past the controls plus
+        /// 20 pixels of spacing, so a bool option takes 30 + 20 = 50.
+        /// </summary>
+        private Control[] GetControls(object instance, PropertyInfo property, CommandLineAttribute attribute, int left,
+            int width, ref int top)
+        {
+            List<Control> controls = new List<Control>();
+
+            if (property.PropertyType == typeof(bool))
+            {
+                var checkBox = new CheckBox()
+                {
+                    Text = attribute.Description,
+                    Checked = (bool)property.GetValue(instance),
+                    Bounds = new Rectangle(left, top, width, 30)
+                };
+                if (property.CanWrite)
+                {
+                    checkBox.Tag =
+                        new Action(() => property.SetValue(instance, checkBox.Checked));
+                }
+                else
+                {
+                    checkBox.Enabled = false;
+                }
+                LabelHelper.SetControlFontAndColor(checkBox);
+                top += 30;
+                controls.Add(checkBox);
+            }
+            else
+            {
+                var descriptionLabel = new System.Windows.Forms.Label()
+                {
+                    AutoSize = false,
+                    Bounds = new Rectangle(left, top, width, 18)
+                };
+                LabelHelper.SetTextAndStyle(descriptionLabel, attribute.Description, LabelHelper.LabelStyleEnum.Text);
+                top += 18;
+                controls.Add(descriptionLabel);
+                if (property.PropertyType.IsEnum)
+                {
+                    //Combobox
+
+                    var cmb = new ComboBox() { Location = new Point(left, top), Width = width };
+                    top += cmb.Height;
+                    cmb.DropDownStyle = ComboBoxStyle.DropDownList;
+                    var enumArray = Enum.GetNames(property.PropertyType);
+                    cmb.Items.AddRange(enumArray);
+                    // The current value must be one of the enum's named members, otherwise First
+                    // throws.
+                    cmb.SelectedItem = enumArray.First((x) => x == property.GetValue(instance).ToString());
+                    if (property.CanWrite)
+                    {
+                        cmb.Tag =
+                            new Action(() => property.SetValue(instance, Enum.Parse(property.PropertyType, cmb.Text)));
+                    }
+                    else
+                    {
+                        cmb.Enabled = false;
+                    }
+                    controls.Add(cmb);
+                }
+                else
+                {
+                    //Textbox
+
+                    TextBox textBox = new TextBox() { Location = new Point(left, top), Width = width };
+                    textBox.Text = (property.GetValue(instance) ?? String.Empty).ToString();
+                    top += textBox.Height;
+                    if (property.CanWrite)
+                    {
+                        if (property.PropertyType == typeof(string))
+                        {
+                            textBox.Tag =
+                            new Action(() => property.SetValue(instance, textBox.Text));
+                        }
+                        else
+                        {
+                            // Values that are not strings are read as a whole number and converted
+                            // to the property type. "42" sets an int to 42, while "4.2" or a
+                            // number beyond the type's range throws.
+                            textBox.Tag =
+                                new Action(() => property.SetValue(instance, Convert.ChangeType(long.Parse(textBox.Text), property.PropertyType)));
+                        }
+                    }
+                    else
+                    {
+                        textBox.Enabled = false;
+                    }
+                    controls.Add(textBox);
+                }
+            }
+            top += 20;
+
+            return controls.ToArray();
+        }
+
+        private void CommitAndClose()
+        {
+            try
+            {
+                // Write-backs run in panel order, which is description order.
+                foreach (Control item in panel1.Controls)
+                {
+                    if (item.Tag is Action)
+                    {
+                        ((Action)item.Tag)();
+                    }
+                }
+                this.WasCanceled = false;
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                // If a write-back fails, the message is shown and the dialog stays open with
+                // WasCanceled still true.
+                MessageBox.Show(this, ex.Message, "QuavoZa", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.panel1 = new System.Windows.Forms.Panel();
+            this.launcherButton1 = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
+            this.label1 = new System.Windows.Forms.Label();
+            this.launcherButton2 = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
+            this.lblversion = new System.Windows.Forms.Label();
+            this.SuspendLayout();
+            // 
+            // panel1
+            // 
+            this.panel1.AutoScroll = true;
+            this.panel1.Location = new System.Drawing.Point(12, 72);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(810, 405);
+            this.panel1.TabIndex = 0;
+            // 
+            // launcherButton1
+            // 
+            this.launcherButton1.Caption = null;
+            this.launcherButton1.Checked = false;
+            this.launcherButton1.Description = null;
+            this.launcherButton1.DialogResult = System.Windows.Forms.DialogResult.None;
+            this.launcherButton1.Location = new System.Drawing.Point(687, 483);
+            this.launcherButton1.Name = "launcherButton1";
+            this.launcherButton1.Size = new System.Drawing.Size(135, 33);
+            this.launcherButton1.TabIndex = 4;
+            this.launcherButton1.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+            // 
+            // label1
+            // 
+            this.label1.Location = new System.Drawing.Point(12, 33);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(519, 36);
+            this.label1.TabIndex = 3;
+            // 
+            // launcherButton2
+            // 
+            this.launcherButton2.Caption = null;
+            this.launcherButton2.Checked = false;
+            this.launcherButton2.Description = null;
+            this.launcherButton2.DialogResult = System.Windows.Forms.DialogResult.None;
+            this.launcherButton2.Location = new System.Drawing.Point(546, 483);
+            this.launcherButton2.Name = "launcherButton2";
+            this.launcherButton2.Size = new System.Drawing.Size(135, 33);
+            this.launcherButton2.TabIndex = 5;
+            this.launcherButton2.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+            // 
+            // lblversion
+            // 
+            this.lblversion.Location = new System.Drawing.Point(9, 498);
+            this.lblversion.Name = "lblversion";
+            this.lblversion.Size = new System.Drawing.Size(121, 18);
+            this.lblversion.TabIndex = 6;
+            this.lblversion.Text = "label2";
+            // 
+            // EditStartParametersWindow
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 15F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(834, 542);
+            this.Controls.Add(this.lblversion);
+            this.Controls.Add(this.launcherButton2);
+            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.launcherButton1);
+            this.Controls.Add(this.label1);
+            this.Name = "EditStartParametersWindow";
+            this.Text = "EditStartParametersWindow";
+            this.ResumeLayout(false);
+        }
+    }
+}
