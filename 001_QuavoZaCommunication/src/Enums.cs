@@ -61,6 +61,13 @@ namespace QuavoZa.Communication
 	}
 
 	/// <summary>
+	/// Messages, questions and progress in one; Feedback implements it from one handler of each.
+	/// </summary>
+	public interface IFeedback : IMessageQuestionFeedback, IProgressFeedback
+	{
+	}
+
+	/// <summary>
 	/// Values are implicit 0-2, so Yes is default(FeedbackAnswerEnum), and reordering the members
 	/// changes their numbers.
 	/// </summary>
@@ -266,6 +273,10 @@ namespace QuavoZa.Communication
 	[Obsolete]
 		public enum ConnectionStatusEnum
 		{
+			/// <summary>
+			/// Nothing has been tried yet.
+			/// </summary>
+			Unknown,
 			/// <summary>
 			/// No working connection is known.
 			/// </summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using QuavoZa.Utils;
-using QuavoZa.Utils.Excel;
 
 namespace QuavoZa.Communication
 {

@@ -177,7 +177,7 @@ namespace QuavoZa.Communication
   /// <summary>
   /// selectAttributes must not be null, since it is enumerated without a check.
   /// </summary>
-  public static XmlNode AddNode(XmlNode parentNode, string selectName, string selectInnerText, XmlAttributeKeyValuePair[] selectAttributes)
+  public static XmlNode AddNode(XmlNode parentNode, string selectName, string selectInnerText, params XmlAttributeKeyValuePair[] selectAttributes)
   {
    XmlNode newNode = parentNode.OwnerDocument.CreateNode(XmlNodeType.Element, selectName, "");
    newNode.InnerText = selectInnerText;

@@ -1,4 +1,3 @@
-using QuavoZa.Communication.Bumblebee.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -365,7 +364,7 @@ namespace QuavoZa.Communication.Bumblebee.Language
         }
     }
 
-    public class PhraseProviderBase : QuavoZa.Communication.Translator.IPhraseProvider
+    public class PhraseProviderBase : QuavoZa.Communication.Bumblebee.Language.IPhraseProvider
     {
         private Dictionary<Guid, string> phraseById;
 

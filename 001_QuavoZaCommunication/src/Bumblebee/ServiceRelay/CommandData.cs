@@ -1,4 +1,3 @@
-using QuavoZa.Communication.Bumblebee.Data;
 using System.Collections.Generic;
 
 namespace QuavoZa.Communication.Bumblebee.ServiceRelay

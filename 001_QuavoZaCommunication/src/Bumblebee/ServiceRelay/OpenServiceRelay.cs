@@ -1,6 +1,4 @@
-using QuavoZa.Communication.Bumblebee.Data;
 using QuavoZa.Communication.Bumblebee.Network;
-using QuavoZa.Communication.Bumblebee.ServiceRelay.Serialization;
 using System;
 using System.Linq;
 using System.Linq.Expressions;
@@ -36,7 +34,7 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
             private set;
         }
 
-        public T CallService<T>(Expression<System.Action<TService>> expression, Func<byte[], byte[]> getSendData)
+        public T CallService<T>(Expression<Func<TService, T>> expression, Func<byte[], byte[]> getSendData)
         {
             var mce = (MethodCallExpression)expression.Body;
             var mi = mce.Method;

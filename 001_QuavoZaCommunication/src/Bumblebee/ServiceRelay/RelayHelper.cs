@@ -149,14 +149,14 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
 			}
 		}
 
-		internal static byte[] TryGetSendData(IBinaryLink link, Uri uri, TimeSpan timeout, Guid clientId, byte[] buffer, bool throwException)
+		internal static byte[] TryGetSendData(IBinaryLink link, Uri uri, TimeSpan timeout, Guid clientId, byte[] buffer, bool raiseIfNetworkError)
 		{
 			var binaryLinkResponse = link.GetSendData(uri, timeout, clientId, GetNextCallId(), buffer);
 			if (binaryLinkResponse.ResponseType == BinaryLinkResponseType.Success)
 			{
 				return binaryLinkResponse.Data;
 			}
-			if (throwException)
+			if (raiseIfNetworkError)
 			{
 				throw new BinaryLinkFailException(binaryLinkResponse);
 			}

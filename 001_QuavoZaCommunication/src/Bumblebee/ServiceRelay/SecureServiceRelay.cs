@@ -43,7 +43,7 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
 			_tokenContextManager = tokenContextManager;
 		}
 
-		public T CallService<T>(Expression<Action<TService>> expression, Func<byte[], byte[]> getSendData,
+		public T CallService<T>(Expression<Func<TService, T>> expression, Func<byte[], byte[]> getSendData,
 			 IEncryptionKeyProvider keyProvider, IAuthenticationTokenProvider tokenProvider)
 		{
 			var call = (MethodCallExpression)expression.Body;

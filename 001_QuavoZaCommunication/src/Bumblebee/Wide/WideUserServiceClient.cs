@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuavoZa.Communication.Bumblebee.ServiceRelay;
-using QuavoZa.Communication.Bumblebee.Data;
 using QuavoZa.Communication.Bumblebee.Network;
 
 

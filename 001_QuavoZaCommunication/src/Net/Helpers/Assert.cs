@@ -1,5 +1,4 @@
 using System;
-using QuavoZa.DistributedServices.Utils;
 
 namespace QuavoZa.Communication.Net.Helpers
 {

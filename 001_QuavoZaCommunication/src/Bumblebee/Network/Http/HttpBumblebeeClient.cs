@@ -1,4 +1,3 @@
-using QuavoZa.Communication.Bumblebee.Helpers;
 using QuavoZa.Communication.Bumblebee.Network.Http.Helpers;
 using QuavoZa.Communication.Logging;
 using System;
