@@ -150,7 +150,7 @@ namespace QuavoZa.Startup.Bumblebee
                     if (result.Success)
                     {
                         parameters.UserInformation = result.Result;
-                        if (parameters.ForcedLanguage == LanguageEnum.Undefined)
+                        if (parameters.ForcedLanguage == LanguageEnum.Default)
                         {
                             parameters.Language = result.Result.Language;
                         }
@@ -337,7 +337,7 @@ namespace QuavoZa.Startup.Bumblebee
         private static void CollectNextParameterOrStart(IOwnerProcess ownerProcess, StartupParameters parameters, LauncherWindow containerForm, IBinaryLink wideSocket, Action<Exception> exceptionTarget)
         {
             // Update translation
-            if (parameters.ForcedLanguage != LanguageEnum.Undefined)
+            if (parameters.ForcedLanguage != LanguageEnum.Default)
             {
                 StartupTranslator.Language = parameters.ForcedLanguage;
                 parameters.Language = parameters.ForcedLanguage;
@@ -443,25 +443,25 @@ namespace QuavoZa.Startup.Bumblebee
             SystemOnlineStatusEnum systemStatus = systemToProceedWith.System.OpenStatusInfo.SystemStatus;
             switch(systemStatus)
             {
-                case(SystemOnlineStatusEnum.SystemInMaintenanceMode):
+                case(SystemOnlineStatusEnum.MaintenanceMode):
                     {
                         WaitForSomethingButMaintenanceMode(ownerProcess, parameters, containerForm, wideSocket, exceptionTarget, uri, systemToProceedWith);
                         return;
                     }
 
 
-                case (SystemOnlineStatusEnum.SystemIsNotPublished):
-                case (SystemOnlineStatusEnum.SystemIsNotSetup):
+                case (SystemOnlineStatusEnum.NotPublished):
+                case (SystemOnlineStatusEnum.UnknownSystem):
                     PromptPageOrThrowException<SelectSystemPage>(ownerProcess, parameters, containerForm, wideSocket, "The system \"" + systemToProceedWith.System.Text + "\" (" + systemToProceedWith.System.Key + ") is not known to be published", exceptionTarget);
                     return;
 
                 default:
                     throw new Exception("Unknown system status: " + systemToProceedWith.System.OpenStatusInfo.SystemStatus.ToString());
-                case (SystemOnlineStatusEnum.Undefined):
-                case (SystemOnlineStatusEnum.IsOnline):
+                case (SystemOnlineStatusEnum.UnknownStatus):
+                case (SystemOnlineStatusEnum.Online):
                     {
                         // System status is not known to be online. Wait before deciding what todo.
-                        if ((systemToProceedWith.System.OpenStatusInfo == null) || systemToProceedWith.System.OpenStatusInfo.SystemStatus != SystemOnlineStatusEnum.IsOnline)
+                        if ((systemToProceedWith.System.OpenStatusInfo == null) || systemToProceedWith.System.OpenStatusInfo.SystemStatus != SystemOnlineStatusEnum.Online)
                         {
                             WaitForSomethingButMaintenanceMode(ownerProcess, parameters, containerForm, wideSocket, exceptionTarget, uri, systemToProceedWith);
                             return;
@@ -578,7 +578,7 @@ namespace QuavoZa.Startup.Bumblebee
                 () =>
                 {
                     SystemOpenStatusInfo result;
-                    while ((result = openSystemStatusProvider.GetSystemStatus(systemToProceedWith.System.Key, parameters.Language)).SystemStatus == SystemOnlineStatusEnum.SystemInMaintenanceMode)
+                    while ((result = openSystemStatusProvider.GetSystemStatus(systemToProceedWith.System.Key, parameters.Language)).SystemStatus == SystemOnlineStatusEnum.MaintenanceMode)
                     {
                         System.Threading.Thread.Sleep(SYSTEM_STATUS_POLLING_INTERVAL);
                     }
@@ -939,7 +939,7 @@ namespace QuavoZa.Startup.Bumblebee
             {
                 default:
                     return;
-                case (SystemOnlineStatusEnum.SystemInMaintenanceMode):
+                case (SystemOnlineStatusEnum.MaintenanceMode):
                     {
                         if (DateTime.Now > timeout)
                         {
@@ -953,8 +953,8 @@ namespace QuavoZa.Startup.Bumblebee
 
                         return;
                     }
-                case (SystemOnlineStatusEnum.SystemIsNotPublished):
-                case (SystemOnlineStatusEnum.SystemIsNotSetup):
+                case (SystemOnlineStatusEnum.NotPublished):
+                case (SystemOnlineStatusEnum.UnknownSystem):
                     throw new Exception("The system \"" + userAccess.System.Text + "\" (" + userAccess.System.Key + ") is not known to be published");
             }
         }

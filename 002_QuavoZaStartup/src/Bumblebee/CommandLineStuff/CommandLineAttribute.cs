@@ -8,7 +8,7 @@ namespace QuavoZa.Startup.Bumblebee.CommandLineStuff
   [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
   public class CommandLineAttribute : Attribute
   {
-    public CommandLineAttribute(string flag, string name, string description, string[] examples)
+    public CommandLineAttribute(string flag, string name, string description, params string[] examples)
     {
       Flag = flag;
       Name = name;

@@ -20,7 +20,7 @@ namespace QuavoZa.Startup.Bumblebee.DesktopProcess
   /// Desktop host process: logs start options, tracks host sleep and wake, and ends the message
   /// loop on exit.
   /// </summary>
-  internal class ProcessItem : QuavoZa.Startup.Bumblebee.DesktopProcess.IOwnerProcess, QuavoZa.Communication.Bumblebee.IProcess
+  internal class ProcessItem : QuavoZa.Startup.Bumblebee.IOwnerProcess, QuavoZa.Communication.Bumblebee.IProcess
   {
     #region Construction and Setup
 

@@ -1,5 +1,5 @@
 using System;
-using SimulatorConfiguration = QuavoZa.Communication.Bumblebee.Configuration_2020.SimulatorClientConfiguration;
+using SimulatorConfiguration = QuavoZa.Startup.SimulatorConfiguration;
 
 namespace QuavoZa.Startup.Bumblebee.Testing
 {

@@ -1,5 +1,5 @@
 using System.Drawing;
-using QuavoZa.Startup.Bumblebee.UI.Properties;
+using QuavoZa.Startup.Properties;
 
 namespace QuavoZa.Startup.Bumblebee.UI
 {

@@ -54,7 +54,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             // state.
             switch (doc.View)
             {
-                case TermsOfServiceViewEnum.Url:
+                case TermsOfServiceViewEnum.Link:
 
                     lblLinkCaption.Text = doc.AcceptCaption;
                     // Sets the same caption that the line above assigned, and also applies the
@@ -121,7 +121,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
         /// </summary>
         private void InitializeComponent()
         {
-            this.buttonAccept = new QuavoZa.Startup.Bumblebee.UI.Pages.LauncherButton();
+            this.buttonAccept = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
             this.lblDocCaption = new System.Windows.Forms.Label();
             this.txtDocText = new System.Windows.Forms.TextBox();
             this.panelLink = new System.Windows.Forms.Panel();

@@ -51,7 +51,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                         LabelHelper.SetTextAndStyle(lblText, tryAgainagainPhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
 
-                    case BinaryLinkResponseType.ServiceTimeout :
+                    case BinaryLinkResponseType.Timeout :
                         LabelHelper.SetTextAndStyle(lblCaption, "Service timeout¤", LabelHelper.LabelStyleEnum.Header1);
                         LabelHelper.SetTextAndStyle(lblText, tryAgainagainPhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
@@ -61,7 +61,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                         LabelHelper.SetTextAndStyle(lblText, "Cannot connect to server. {<Network>} problems?¤", LabelHelper.LabelStyleEnum.Text);
                         break;
 
-                    case BinaryLinkResponseType.ServiceFail:
+                    case BinaryLinkResponseType.ServiceUnavailable:
                         LabelHelper.SetTextAndStyle(lblCaption, "Service is not available¤", LabelHelper.LabelStyleEnum.Header1);
                         LabelHelper.SetTextAndStyle(lblText, noServicePhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
@@ -71,7 +71,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                         LabelHelper.SetTextAndStyle(lblText, noServicePhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
 
-                    case BinaryLinkResponseType.Encryption:
+                    case BinaryLinkResponseType.EncryptionError:
                         LabelHelper.SetTextAndStyle(lblCaption, "Encryption error¤", LabelHelper.LabelStyleEnum.Header1);
                         LabelHelper.SetTextAndStyle(lblText, "There seems to be a problem with the security settings. Please contact QuavoZa support¤", LabelHelper.LabelStyleEnum.Text);
                         break;
@@ -83,12 +83,12 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                         LabelHelper.SetTextAndStyle(lblText, string.Empty, LabelHelper.LabelStyleEnum.Text);
                         break;
 
-                    case BinaryLinkResponseType.TicketAuthenticationFailure:
+                    case BinaryLinkResponseType.AuthenticationFail:
                         LabelHelper.SetTextAndStyle(lblCaption, "Authentication failure¤", LabelHelper.LabelStyleEnum.Header1);
                         LabelHelper.SetTextAndStyle(lblText, "QuavoZa could not confirm your identity.¤", LabelHelper.LabelStyleEnum.Text);
                         break;
 
-                    case BinaryLinkResponseType.ServiceNotAvailable:
+                    case BinaryLinkResponseType.ServiceOffline:
                         LabelHelper.SetTextAndStyle(lblCaption, "Service offline¤", LabelHelper.LabelStyleEnum.Header1);
                         // The server's own message is shown as the guidance text here.
                         LabelHelper.SetTextAndStyle(lblText, x.BinaryLinkResponse.ErrorMessage, LabelHelper.LabelStyleEnum.Text);
@@ -157,7 +157,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.lblCaption = new System.Windows.Forms.Label();
             this.lblText = new System.Windows.Forms.Label();
             this.textBox1 = new System.Windows.Forms.TextBox();
-            this.buttonProceed = new QuavoZa.Startup.Bumblebee.UI.Pages.LauncherButton();
+            this.buttonProceed = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
             this.chkShowDetails = new System.Windows.Forms.CheckBox();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();

@@ -19,7 +19,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
         {
             this.lblCaption = new System.Windows.Forms.Label();
             this.lblProgress = new System.Windows.Forms.Label();
-            this.progressLine = new QuavoZa.Startup.Bumblebee.UI.Pages.ProgressLine();
+            this.progressLine = new QuavoZa.Startup.Bumblebee.UI.ProgressLine();
             this.SuspendLayout();
             //
             // lblCaption
