@@ -76,6 +76,20 @@ namespace QuavoZa.Startup.Bumblebee.UI
             }
         }
 
+        /// <summary>
+        /// A page's accept button is a control that no window holds; Enter clicks it here, as
+        /// Mono's Form would try to focus it first and fail.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Enter && AcceptButton is Control button && button.Parent == null)
+            {
+                AcceptButton.PerformClick();
+                return true;
+            }
+            return base.ProcessDialogKey(keyData);
+        }
+
         private void InitializeComponent()
         {
             this.pictureLogotype = new PictureBox();
