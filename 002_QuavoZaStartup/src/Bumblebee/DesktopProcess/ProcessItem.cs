@@ -114,8 +114,14 @@ namespace QuavoZa.Startup.Bumblebee.DesktopProcess
       return true;
     }
 
+    private bool _exiting;
+
     public void Exit()
     {
+      // Closing the launcher window calls Exit again; Mono's Application.Exit does not guard
+      // against that, so only the first call goes on.
+      if (_exiting) return;
+      _exiting = true;
       logTarget.Info(FormattableStringFactory.Create("Process exit"));
       try
       {
