@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using QuavoZa.Communication;
 using QuavoZa.Communication.Bumblebee.Wide;
 
@@ -76,6 +77,10 @@ namespace QuavoZa.WideServer
         public List<WideSystem> Systems { get; set; } = new List<WideSystem>();
         public List<WideAccess> Access { get; set; } = new List<WideAccess>();
         public WideLauncher Launcher { get; set; } = new WideLauncher();
+        /// <summary>
+        /// The languages that the language service offers.
+        /// </summary>
+        public List<LanguageEnum> Languages { get; set; } = new List<LanguageEnum>();
 
         [JsonIgnore]
         public string FileName { get; private set; }
@@ -99,7 +104,7 @@ namespace QuavoZa.WideServer
             {
                 var data = Load(fileName);
                 change(data);
-                File.WriteAllText(fileName, JsonConvert.SerializeObject(data, Formatting.Indented));
+                File.WriteAllText(fileName, JsonConvert.SerializeObject(data, Formatting.Indented, new StringEnumConverter()));
             }
         }
 

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using QuavoZa.Communication.Bumblebee.Language.Repository;
 using QuavoZa.Communication.Bumblebee.Network;
 using QuavoZa.Communication.Bumblebee.ServiceRelay;
 using QuavoZa.Communication.Bumblebee.Wide;
@@ -14,7 +15,17 @@ namespace QuavoZa.WideServer
     {
         public static IRelayService[] Create(string dataFile, string languageFolder)
         {
+            // Each language of the data file gets a repository without phrases, so the launcher
+            // offers it and falls back to its own texts.
             Directory.CreateDirectory(languageFolder);
+            foreach (var language in WideData.Load(dataFile).Languages)
+            {
+                var file = Path.Combine(languageFolder, language + ".QuavoZaLanguage");
+                if (!File.Exists(file))
+                {
+                    File.WriteAllBytes(file, new LanguageRepository(1, language, null).ToBinary());
+                }
+            }
             var keys = new WideKeyProvider(dataFile);
             var tokens = new WideTokenContextManager(false);
             return new IRelayService[]
