@@ -85,9 +85,10 @@ namespace QuavoZa.Startup.Bumblebee.DesktopProcess
       }
       catch (Exception exception)
       {
-        // Any failure during startup, including parsing, is reported to the user instead of ending
-        // the process.
+        // Any failure during startup, including parsing, is reported to the user, and then the
+        // process ends as after every other start that goes no further.
         _exceptionFeedback.ExceptionFeedback(exception, "Start QuavoZa");
+        exitCallback();
       }
 
     }

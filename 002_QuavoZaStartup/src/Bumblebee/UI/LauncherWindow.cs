@@ -19,9 +19,10 @@ namespace QuavoZa.Startup.Bumblebee.UI
         public LauncherWindow()
         {
             InitializeComponent();
-            Activated += (s, e) =>
+            // Only the first activation counts; later ones just bring the window back. Without a
+            // window manager X never activates the window, so its first showing counts as well.
+            EventHandler activate = (s, e) =>
             {
-                // Only the first activation counts; later ones just bring the window back.
                 var callback = activationCallback;
                 activationCallback = null;
                 if (callback != null)
@@ -29,6 +30,8 @@ namespace QuavoZa.Startup.Bumblebee.UI
                     callback();
                 }
             };
+            Activated += activate;
+            Shown += activate;
         }
 
         /// <summary>

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using QuavoZa.Communication;
+using QuavoZa.Communication.Bumblebee.Wide;
+using QuavoZa.Startup;
+using QuavoZa.Startup.Bumblebee;
+using QuavoZa.Startup.Bumblebee.Client;
+using QuavoZa.Startup.Bumblebee.Disk;
+using QuavoZa.Startup.Bumblebee.Testing;
+using QuavoZa.Startup.Bumblebee.UI;
+using QuavoZa.Startup.Bumblebee.UI.Pages;
+using Xunit;
+
+namespace QuavoZa.Tests
+{
+    public class ProgramCallsTests
+    {
+        private static readonly Lazy<TempFolderService> launcherFolders = new Lazy<TempFolderService>(() =>
+        {
+            var folders = new TempFolderService();
+            FolderService.Current = folders;
+            return folders;
+        });
+
+        private readonly WideFixture wide = new WideFixture();
+        private readonly TestOwnerProcess owner = new TestOwnerProcess();
+
+        private StartupParameters Parameters(string username, string password, string systemId)
+        {
+            return new StartupParameters { WideUrl = "http://127.0.0.1/wide/", Username = username, Password = password, SystemId = systemId, IntegrationServiceHostId = "integration", Language = LanguageEnum.English };
+        }
+
+        [Fact]
+        public void LoadIntegrationServiceSignsInDownloadsAndHandsOutTheHost()
+        {
+            var folders = launcherFolders.Value;
+            var host = StartupService.LoadIntegrationService(owner, Parameters("anna@example.com", "anna123", "CD5678"), wide.Link);
+            Assert.Equal("integration", host.HostID);
+            host.Start();
+            Assert.Equal("Integration host integration: Started", owner.Progress.Last());
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folders.GetSystemFolders("CD5678", "Contoso Mill").BinaryFiles, EntryPointResolver.ENTRYPOINT_DEFINITON_FILE)));
+
+            Assert.Equal("Bad credentials", Assert.Throws<Exception>(() => StartupService.LoadIntegrationService(owner, Parameters("anna@example.com", "nope", "CD5678"), wide.Link)).Message);
+            Assert.Contains("does not have access to system {AB1234}", Assert.Throws<Exception>(() => StartupService.LoadIntegrationService(owner, Parameters("bert@example.com", "bert123", "AB1234"), wide.Link)).Message);
+        }
+
+        [Fact]
+        public void StandInClientRunsTheRobotSchemeAtItsPulse()
+        {
+            var folders = launcherFolders.Value;
+            var traces = new List<string>();
+            var done = new System.Threading.ManualResetEventSlim();
+            var scheme = new RobotScheme(new[] { SimulatorConfiguration.SimulatorActionEnum.OpenCard, SimulatorConfiguration.SimulatorActionEnum.QuickSearch }, TimeSpan.FromMilliseconds(20), (type, key, info, time) =>
+            {
+                lock (traces)
+                {
+                    traces.Add(type + ":" + key + ":" + time.HasValue);
+                    if (traces.Count == 3) done.Set();
+                }
+            });
+
+            var host = StartupService.LoadIntegrationService(owner, Parameters("anna@example.com", "anna123", "CD5678"), wide.Link);
+            var entryPoint = (IEntryPoint)host.GetType().Assembly.GetType("QuavoZa.StandInClient.StandInEntryPoint").GetConstructor(Type.EmptyTypes).Invoke(null);
+            entryPoint.ActivateRobot(scheme);
+
+            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            lock (traces)
+            {
+                Assert.Equal(new[] { "PulseAction:OpenCard:True", "PulseAction:QuickSearch:True", "PulseAction:OpenCard:True" }, traces.Take(3));
+            }
+        }
+
+        [Fact]
+        public void VerifyAccessToSystemSignsInAcceptsTheTermsAndGivesAWorkingToken()
+        {
+            var messages = new List<string>();
+            UiDriver.WhenOpen<LauncherWindow>(window =>
+            {
+                var login = UiDriver.Find<LoginPage>(window);
+                if (login == null) return false;
+                var boxes = login.Controls.OfType<TextBox>().ToArray();
+                boxes.Single(x => x.Visible).Text = "anna@example.com";
+                login.Commit();
+                boxes.Single(x => x.UseSystemPasswordChar || x.PasswordChar != '\0').Text = "anna123";
+                login.Commit();
+                UiDriver.WhenOpen<LauncherWindow>(w =>
+                {
+                    var terms = UiDriver.Find<AcceptTermsOfServicePage>(w);
+                    terms?.Commit();
+                    return terms != null;
+                });
+                return true;
+            });
+
+            var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "AB1234", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
+
+            Assert.Empty(messages);
+            Assert.True(result.Success);
+            Assert.Equal("AB1234", result.UserAccess.System.Key);
+            var users = new WideUserServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, result.AuthenticationResult, result);
+            Assert.Equal("Andersson", users.GetUserInformation(LanguageEnum.English).Result.LastName);
+            Assert.Null(users.GetUserToSystemAccess("AB1234").Result.PendingTermsOfServiceAccept);
+        }
+
+        [Fact]
+        public void QuavoZaLinksRoundTripAndReachTheCallback()
+        {
+            var link = URI.ItemLinks.GetHyperlinkFromItemId(42, "AB1234");
+            Assert.Equal("quavoza:/v2/AB1234/OpenItem/42", link);
+            Assert.Equal(42, URI.ItemLinks.GetIdFromHyperlink(link, out var systemKey));
+            Assert.Equal("AB1234", systemKey);
+
+            long opened = 0;
+            URI.HandleQuavoZaUri(link, "ab1234", id => opened = id);
+            Assert.Equal(42, opened);
+            URI.HandleQuavoZaUri(URI.ItemLinks.GetHyperlinkFromItemId(7), "CD5678", id => opened = id);
+            Assert.Equal(7, opened);
+            Assert.Throws<NotImplementedException>(() => URI.HandleQuavoZaUri(link, "CD5678", id => { }));
+            Assert.Throws<URI.BadUriException>(() => URI.GetQuavozaHyperlinkType("quavoza:/v1/AB1234/OpenItem/42"));
+            Assert.Equal(URI.QuavoZaHyperLinkType.notQuavoZaHyperLink, URI.GetQuavozaHyperlinkType("https://example.com/"));
+        }
+
+        [Fact]
+        public void PasswordFormGivesTheTypedPasswordOrNothingWhenClosed()
+        {
+            UiDriver.WhenOpen<PasswordForm>(form =>
+            {
+                UiDriver.Find<TextBox>(form).Text = "s3cret";
+                ((IButtonControl)form.AcceptButton).PerformClick();
+                return true;
+            });
+            Assert.Equal((true, "s3cret"), PasswordForm.GetPassword(null));
+
+            UiDriver.WhenOpen<PasswordForm>(form =>
+            {
+                UiDriver.Find<TextBox>(form).Text = "typed";
+                form.Close();
+                return true;
+            });
+            Assert.Equal((false, ""), PasswordForm.GetPassword(null));
+        }
+    }
+}
