@@ -81,7 +81,7 @@ namespace QuavoZa.Communication
    string str = HttpUtility.HtmlEncode(text);
    // HtmlEncode leaves line breaks and tabs as they are; writing them as character references
    // keeps them intact when the text is placed in an attribute.
-   return str.Replace("\n", "&#10;").Replace("\r", "&#13;").Replace("\t", "&#9;");
+   return str?.Replace("\n", "&#10;").Replace("\r", "&#13;").Replace("\t", "&#9;");
   }
 
   // Returnerar xml-text så den är som den ska vara i minnet utan encodade symboler < > händer o.s v
