@@ -129,7 +129,10 @@ namespace QuavoZa.Tests
                 var encrypted = new Encryption(algorithm, key).Encrypt(data);
                 Assert.NotEqual(data, encrypted.Skip(16).Take(data.Length).ToArray());
                 Assert.Equal(data, new Encryption(algorithm, key).Decrypt(encrypted));
-                Assert.ThrowsAny<CryptographicException>(() => new Encryption(algorithm, Guid.NewGuid()).Decrypt(encrypted));
+                // Fixed keys and IV, so the wrong key's padding check fails every time.
+                var fixedIv = new Guid("0f1e2d3c-4b5a-6978-8796-a5b4c3d2e1f0");
+                var sealedData = new Encryption(algorithm, new Guid("11111111-2222-3333-4444-555555555555")).Encrypt(data, fixedIv);
+                Assert.ThrowsAny<CryptographicException>(() => new Encryption(algorithm, new Guid("99999999-2222-3333-4444-555555555555")).Decrypt(sealedData));
             }
             Assert.Equal(Encryption.GetPasswordHash("pw"), Encryption.GetPasswordHash("pw"));
             Assert.NotEqual(Encryption.GetPasswordHash("pw"), Encryption.GetPasswordHash("pW"));
@@ -168,10 +171,13 @@ namespace QuavoZa.Tests
             Assert.Equal(token.Metadata, loaded.Metadata);
             Assert.Same(loaded, AccessTokenData.GetTyped(loaded));
 
-            Assert.False(AccessTokenDataHelper.TryLoadTokenData("other key", binary, out var none));
+            // Sealed with a fixed IV, so the wrong key and the tampered byte fail the same way every time.
+            var sealedToken = AccessTokenDataHelper.GetEncryption("system key").Encrypt(AccessTokenData.ToBinary(token), new Guid("0f1e2d3c-4b5a-6978-8796-a5b4c3d2e1f0"));
+            Assert.True(AccessTokenDataHelper.TryLoadTokenData("system key", sealedToken, out loaded));
+            Assert.False(AccessTokenDataHelper.TryLoadTokenData("other key", sealedToken, out var none));
             Assert.Null(none);
-            binary[binary.Length - 1] ^= 0xFF;
-            Assert.False(AccessTokenDataHelper.TryLoadTokenData("system key", binary, out none));
+            sealedToken[sealedToken.Length - 1] ^= 0xFF;
+            Assert.False(AccessTokenDataHelper.TryLoadTokenData("system key", sealedToken, out none));
 
             WideServiceHelper.GetSystemAuthenticationEncryption("AB1234", "system key", out var keyId, out var key);
             Assert.True(WideServiceHelper.IsSystemAuthenticationKey(keyId, out var systemId));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
 using QuavoZa.Communication;
 using QuavoZa.Communication.Bumblebee;
 using QuavoZa.Communication.Bumblebee.Language;
@@ -61,6 +62,27 @@ namespace QuavoZa.Tests
             var result = AuthenticationClient().Logon("anna", "wrong");
             Assert.False(result.Success);
             Assert.Null(result.Result);
+        }
+
+        [Fact]
+        public void SecureRelayAnswersEncryptionErrorWhenAWrongKeyStillDecrypts()
+        {
+            var keys = new PasswordKeys();
+            var relay = new SecureServiceRelay<IWideAuthenticationService>(WideAuthenticationServiceClient.SECURE_SERVICE_ID, new Authentication(), keys, keys);
+            var wrongKey = new Encryption(EncryptionAlgorithmEnum.Rijndael_128, Encryption.GetPasswordHash("wrong"));
+            var serverKey = new Encryption(EncryptionAlgorithmEnum.Rijndael_128, keys.GetEncryptionKey("anna"));
+            var command = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
+            // The first IV (from a fixed sequence) whose ciphertext the server's key decrypts
+            // with valid padding into bytes that are no command.
+            byte[] data = null;
+            for (var i = 0; data == null; i++)
+            {
+                var candidate = wrongKey.Encrypt(command, new Guid(i, 0, 0, new byte[8]));
+                try { serverKey.Decrypt(candidate); data = candidate; } catch (CryptographicException) { }
+            }
+
+            var response = relay.Respond(RelayHelper.GetPackage(WideAuthenticationServiceClient.SECURE_SERVICE_ID, "anna", data));
+            Assert.Equal(BinaryLinkResponseType.EncryptionError, response.ResponseType);
         }
 
         [Fact]

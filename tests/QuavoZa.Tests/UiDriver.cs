@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
+// WinForms under Mono takes one UI thread, and the launcher keeps some state in statics.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace QuavoZa.Tests
 {
     /// <summary>

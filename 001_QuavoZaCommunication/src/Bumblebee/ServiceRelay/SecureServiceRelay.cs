@@ -132,10 +132,12 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
 			}
 
 			var encryption = new Encryption(EncryptionAlgorithm, encryptionKey);
-			byte[] decryptedbuffer;
+			CommandData commandData;
 			try
 			{
-				decryptedbuffer = encryption.Decrypt(inbuffer, datastart, datalen);
+				// A wrong key can still leave valid padding now and then; the unreadable command
+				// that results is a decryption error too.
+				commandData = RelayHelper.GetCommandData(encryption.Decrypt(inbuffer, datastart, datalen), 0);
 			}
 			catch
 			{
@@ -161,8 +163,6 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
 					ResponseType = BinaryLinkResponseType.EncryptionError
 				};
 			}
-
-			var commandData = RelayHelper.GetCommandData(decryptedbuffer, 0);
 
 			if (_tokenContextManager.TryRegisterCurrent(commandData.AuthenticationToken))
 			{
