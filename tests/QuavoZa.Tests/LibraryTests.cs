@@ -156,6 +156,21 @@ namespace QuavoZa.Tests
         }
 
         [Fact]
+        public void UserAndSystemEncryptionsComeFromTheUserHandler()
+        {
+            var handler = new QuavoZa.WideServer.WideUserHandler(new WideFixture().DataFile);
+            var data = Encoding.UTF8.GetBytes("for anna");
+            var anna = Encryption.KeyFromPhrase("anna@example.com");
+            var userEncryption = UserEncryptionStorage.GetEncryptionForUser(handler, anna);
+            Assert.Same(userEncryption, UserEncryptionStorage.GetEncryptionForUser(handler, anna));
+            Assert.Equal(data, new Encryption(EncryptionAlgorithmEnum.Rijndael_128, Encryption.GetPasswordHash("anna123")).Decrypt(userEncryption.Encrypt(data)));
+
+            var systemEncryption = SystemEncryptionStorage.GetEncryptionForSystem(handler, "CD5678");
+            Assert.Same(systemEncryption, SystemEncryptionStorage.GetEncryptionForSystem(handler, "CD5678"));
+            Assert.Equal(data, Encryption.FromAutheticationKey("contoso-mill-system-key").Decrypt(systemEncryption.Encrypt(data)));
+        }
+
+        [Fact]
         public void AccessTokenIsLoadedWithItsKeyAndRejectedWhenTampered()
         {
             var token = new AccessTokenData

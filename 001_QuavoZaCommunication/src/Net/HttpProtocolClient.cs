@@ -228,7 +228,7 @@ namespace QuavoZa.Communication.Net
 
             // The type is a single digit at offset 7. For Exception replies, the body is the
             // server's UTF-8 message, which becomes the FormatException text.
-            Assert.AreNotEqual<FormatException>(int.Parse(System.Text.Encoding.ASCII.GetString(mmHeader, 7, 1)), BinaryServer.ResponseTypeEnum.Exception, () => System.Text.Encoding.UTF8.GetString(body));
+            Assert.AreNotEqual<FormatException>((BinaryServer.ResponseTypeEnum)int.Parse(System.Text.Encoding.ASCII.GetString(mmHeader, 7, 1)), BinaryServer.ResponseTypeEnum.Exception, () => System.Text.Encoding.UTF8.GetString(body));
 
             return body;
         }

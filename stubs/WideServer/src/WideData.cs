@@ -28,6 +28,7 @@ namespace QuavoZa.WideServer
         public bool Activated { get; set; } = true;
         public bool AdministersLimitedUsers { get; set; }
         public List<string> AcceptedTermsOfService { get; set; } = new List<string>();
+        public string Email { get; set; }
 
         public Guid GlobalId
         {
@@ -46,6 +47,16 @@ namespace QuavoZa.WideServer
         /// </summary>
         public string ClientFolder { get; set; }
         public TermsOfServiceDocument TermsOfService { get; set; }
+        /// <summary>
+        /// The key that the system's own programs encrypt their messages with.
+        /// </summary>
+        public string AuthenticationKey { get; set; }
+        public string Email { get; set; }
+
+        public Guid GlobalId
+        {
+            get { return Encryption.KeyFromPhrase("system:" + Key.ToLowerInvariant()); }
+        }
     }
 
     public class WideAccess
@@ -57,6 +68,20 @@ namespace QuavoZa.WideServer
         public bool AllowAnyPermission { get; set; }
         public List<SystemUser> Impersonations { get; set; } = new List<SystemUser>();
         public List<SystemPermission> Permissions { get; set; } = new List<SystemPermission>();
+        /// <summary>
+        /// The user's number in the system, and its roles there, for messages addressed to them.
+        /// </summary>
+        public int SystemUserNumber { get; set; }
+        public List<WideAccountRoleEnum> Roles { get; set; } = new List<WideAccountRoleEnum>();
+    }
+
+    /// <summary>
+    /// A key of the message gateway's encryption pool.
+    /// </summary>
+    public class WideGatewayKey
+    {
+        public int KeyIndex { get; set; }
+        public Guid Key { get; set; }
     }
 
     public class WideLauncher
@@ -81,6 +106,7 @@ namespace QuavoZa.WideServer
         /// The languages that the language service offers.
         /// </summary>
         public List<LanguageEnum> Languages { get; set; } = new List<LanguageEnum>();
+        public List<WideGatewayKey> GatewayKeys { get; set; } = new List<WideGatewayKey>();
 
         [JsonIgnore]
         public string FileName { get; private set; }
