@@ -78,6 +78,20 @@ namespace QuavoZa.Tests
         }
 
         [Fact]
+        public void SsoTokenIsTradedForAWideLogonThatTheServicesTake()
+        {
+            var sso = new QuavoZa.Startup.Bumblebee.WideSsoClient(new Uri(server.Url));
+            Assert.Null(sso.Logon("anna@example.com", "provider token"));
+            Assert.Null(sso.Logon("sso@example.com", ""));
+            var logon = sso.Logon("sso@example.com", "provider token");
+
+            var link = new QuavoZa.Communication.Bumblebee.Network.BinarySocketClient();
+            var uri = QuavoZa.Communication.Bumblebee.Wide.WideServiceHelper.GetServicePageUri(server.Url);
+            var users = new QuavoZa.Communication.Bumblebee.Wide.WideUserServiceClient(link, uri, Guid.NewGuid(), logon, new QuavoZa.Communication.Bumblebee.ServiceRelay.StaticTokenProvider(logon.AuthenticationToken));
+            Assert.Equal("Sigrid", users.GetUserInformation(LanguageEnum.English).Result.FirstName);
+        }
+
+        [Fact]
         public void ServerExceptionReachesTheClientAsOne()
         {
             using (var client = new BinaryClient(ServiceUri))
