@@ -138,7 +138,6 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 
             _parameters.SystemId = ((SystemInfo)cboSystem.SelectedItem).Key;
             _parameters.Language = settings.Language;
-            StartupTranslator.Language = settings.Language;
             _parameters.CultureID = settings.CultureId;
             _parameters.ImpersonateUserID = settings.SystemUserId;
             _parameters.PermissionId = settings.PermissionId;
