@@ -18,11 +18,7 @@ namespace QuavoZa.Tests
 
         public WideFixture()
         {
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "QuavoZa.sln")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            }
+            var root = RepositoryRoot;
             ClientFolder = Path.Combine(root, "stubs", "Client", "bin");
             Folders = new TempFolderService();
             DataFile = Path.Combine(Folders.Root, "wide.json");
@@ -36,6 +32,22 @@ namespace QuavoZa.Tests
             foreach (var relay in WideRelays.Create(DataFile, Path.Combine(Folders.Root, "Languages")))
             {
                 Link.Add(relay);
+            }
+        }
+
+        /// <summary>
+        /// The checkout's folder: the first one above the test binaries that holds QuavoZa.sln.
+        /// </summary>
+        public static string RepositoryRoot
+        {
+            get
+            {
+                var root = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "QuavoZa.sln")))
+                {
+                    root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+                }
+                return root;
             }
         }
 

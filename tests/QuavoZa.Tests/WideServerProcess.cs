@@ -18,12 +18,7 @@ namespace QuavoZa.Tests
         public WideServerProcess()
         {
             Port = FreePort();
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "QuavoZa.sln")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            process = Process.Start(new ProcessStartInfo("setsid", "bash " + Path.Combine(root, "stubs", "WideServer", "start") + " " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("setsid", "bash " + Path.Combine(WideFixture.RepositoryRoot, "stubs", "WideServer", "start") + " " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
             var waited = Stopwatch.StartNew();
             while (true)
             {

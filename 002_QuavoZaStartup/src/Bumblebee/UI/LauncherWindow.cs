@@ -66,15 +66,12 @@ namespace QuavoZa.Startup.Bumblebee.UI
         public void ClearContent()
         {
             AcceptButton = null;
-            foreach (Control page in panelContent.Controls)
-            {
-                (page as ProgressPage)?.Stop();
-            }
             var pages = new Control[panelContent.Controls.Count];
             panelContent.Controls.CopyTo(pages, 0);
             panelContent.Controls.Clear();
             foreach (var page in pages)
             {
+                (page as ProgressPage)?.Stop();
                 page.Dispose();
             }
         }
