@@ -308,6 +308,7 @@ namespace QuavoZa.Tests
             var path = logger.GetConfig().Path;
             Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\QuavoZa\Version8\", path);
             Assert.EndsWith(".log", path);
+            Directory.CreateDirectory(Path.GetDirectoryName(path)); // the launcher's FolderService makes it on a user's machine
             logger.Debug($"debug {42}");
             logger.Error($"error is off");
             logger.IsErrorEnabled = true;
