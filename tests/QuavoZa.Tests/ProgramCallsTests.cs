@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using QuavoZa.Communication;
 using QuavoZa.Communication.Bumblebee.Wide;
 using QuavoZa.Startup;
@@ -102,6 +103,30 @@ namespace QuavoZa.Tests
             var users = new WideUserServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, result.AuthenticationResult, result);
             Assert.Equal("Andersson", users.GetUserInformation(LanguageEnum.English).Result.LastName);
             Assert.Null(users.GetUserToSystemAccess("AB1234").Result.PendingTermsOfServiceAccept);
+        }
+
+        [Fact]
+        public void VerifyAccessToSystemTakesAnSsoUserToTheSignInProvider()
+        {
+            var messages = new List<string>();
+            UiDriver.WhenOpen<LauncherWindow>(window =>
+            {
+                var login = UiDriver.Find<LoginPage>(window);
+                if (login == null) return false;
+                login.Controls.OfType<TextBox>().Single(x => x.Visible).Text = "sso@example.com";
+                login.Commit();
+                window.Close();
+                return true;
+            });
+
+            var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "CD5678", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
+
+            // What the provider at the launcher's SSO settings answers this user, asked directly.
+            var provider = new AuthenticationContext(SsoState.DEFAULT_SSO_AUTHORITY).AcquireTokenAsync(SsoState.DEFAULT_SSO_RESOURCE_ID, SsoState.DEFAULT_SSO_CLIENT_ID, SsoState.DEFAULT_SSO_REDIRECT_URI,
+                new PlatformParameters(PromptBehavior.Auto), new UserIdentifier("sso@example.com", UserIdentifierType.OptionalDisplayableId));
+            var error = Assert.Throws<AggregateException>(() => provider.Wait()).InnerException;
+            Assert.Equal(new[] { "External authentication provider reported an error: " + error.Message }, messages);
+            Assert.Null(result.AuthenticationResult);
         }
 
         [Fact]

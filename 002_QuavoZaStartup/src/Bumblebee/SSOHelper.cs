@@ -17,10 +17,11 @@ namespace QuavoZa.Startup.Bumblebee
         /// <summary>
         /// ADAL is waited on with Result, so its failures arrive as an AggregateException for the
         /// caller to handle. A token the Wide server does not accept is reported through message.
+        /// Where the launcher's login page set no state (another program's sign-in), the defaults go.
         /// </summary>
         public static (AuthenticationResult result, string username, bool success) DoSsoLogin(string username, Uri wideUrl, Action<string> message)
         {
-            var state = SsoState.StaticSsoState;
+            var state = SsoState.StaticSsoState ?? new SsoState();
             var context = new AuthenticationContext(state.Authority);
             var adalResult = context.AcquireTokenAsync(state.ResourceId, state.ClientId, state.RedirectUri,
                 new PlatformParameters(PromptBehavior.Auto), new UserIdentifier(username, UserIdentifierType.OptionalDisplayableId)).Result;

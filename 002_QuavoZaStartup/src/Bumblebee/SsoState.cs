@@ -18,8 +18,8 @@ namespace QuavoZa.Startup.Bumblebee
         public static SsoState StaticSsoState { get; set; }
 
         public string Authority { get; set; } = DEFAULT_SSO_AUTHORITY;
-        public string ClientId { get; set; }
-        public Uri RedirectUri { get; set; }
-        public string ResourceId { get; set; }
+        public string ClientId { get; set; } = DEFAULT_SSO_CLIENT_ID;
+        public Uri RedirectUri { get; set; } = DEFAULT_SSO_REDIRECT_URI;
+        public string ResourceId { get; set; } = DEFAULT_SSO_RESOURCE_ID;
     }
 }
