@@ -28,6 +28,17 @@ namespace QuavoZa.Tests
         private readonly WideFixture wide = new WideFixture();
         private readonly TestOwnerProcess owner = new TestOwnerProcess();
 
+        /// <summary>
+        /// Under Mono, System.Web's HttpUtility (which the library's XML helpers call) swaps this
+        /// AppDomain's configuration for an empty web one, so SsoState takes its defaults from the
+        /// tests' App.config as soon as the tests are loaded.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void ReadSsoSettings()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SsoState).TypeHandle);
+        }
+
         private StartupParameters Parameters(string username, string password, string systemId)
         {
             return new StartupParameters { WideUrl = "http://127.0.0.1/wide/", Username = username, Password = password, SystemId = systemId, IntegrationServiceHostId = "integration", Language = LanguageEnum.English };
@@ -166,5 +177,16 @@ namespace QuavoZa.Tests
             });
             Assert.Equal((false, ""), PasswordForm.GetPassword(null));
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// The compiler's module initializer attribute, which net48 lacks.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
