@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using QuavoZa.Communication;
 using QuavoZa.Communication.Bumblebee;
@@ -22,10 +23,12 @@ namespace QuavoZa.Tests
             ClientFolder = Path.Combine(root, "stubs", "Client", "bin");
             Folders = new TempFolderService();
             DataFile = Path.Combine(Folders.Root, "wide.json");
-            var data = JObject.Parse(File.ReadAllText(Path.Combine(root, "stubs", "WideServer", "App_Data", "wide.json")));
-            foreach (var system in data["Systems"])
+            var appData = Path.Combine(root, "stubs", "WideServer", "App_Data");
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(appData, "wide.json")));
+            // The systems' folders stay where the data file names them (the client folder: ClientFolder).
+            foreach (var folder in data["Systems"].Children<JObject>().Properties().Where(x => x.Name.EndsWith("Folder")))
             {
-                system["ClientFolder"] = ClientFolder;
+                folder.Value = Path.GetFullPath(Path.Combine(appData, (string)folder.Value));
             }
             File.WriteAllText(DataFile, data.ToString());
             Link = new InProcessLink();

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using QuavoZa.Communication;
+using QuavoZa.Communication.Bumblebee.Language;
 using QuavoZa.Communication.Bumblebee.Wide;
 using QuavoZa.Startup.Bumblebee;
 using QuavoZa.Startup.Bumblebee.Client;
@@ -96,6 +97,50 @@ namespace QuavoZa.Tests
             Assert.Equal(written, File.GetLastWriteTimeUtc(dll));
             Assert.False(File.Exists(Path.Combine(bin, "stray.txt")));
             Assert.DoesNotContain(owner.Progress, x => x.StartsWith("Downloading"));
+        }
+
+        [Fact]
+        public void IntegrationFilesJoinTheClientFilesOnlyWhenAskedFor()
+        {
+            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
+            var files = new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+            var integration = Path.Combine(wide.Folders.GetSystemFolders("AB1234", "Acme Works").BinaryFiles, "AcmeIntegration.txt");
+
+            Assert.Equal(EnsureFilesUpToDateResultEnum.Success, BinaryFileService.EnsureFilesOnDisk(wide.Folders, owner, files, "AB1234", "Acme Works", false, true));
+            Assert.StartsWith("Acme Works integration server settings", File.ReadAllText(integration));
+            Assert.Equal(EnsureFilesUpToDateResultEnum.Success, BinaryFileService.EnsureFilesOnDisk(wide.Folders, owner, files, "AB1234", "Acme Works", false, false));
+            Assert.False(File.Exists(integration));
+        }
+
+        [Fact]
+        public void AnnouncedFilesAreDownloadedIntoTheCommonCache()
+        {
+            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
+            var files = new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+            var cache = wide.Folders.GetCommonFileCacheFolder();
+
+            BinaryFileService.EnsureAnnouncedFilesInCache(cache, owner, "AB1234", files);
+
+            var announced = files.GetAnnouncedFiles("AB1234").Single();
+            Assert.StartsWith("Acme Works announcement", File.ReadAllText(BinaryFileService.GetFileCachePath(announced, cache)));
+            Assert.Empty(files.GetAnnouncedFiles("CD5678"));
+        }
+
+        [Fact]
+        public void LauncherTextsAreTranslatedFromTheDownloadedLanguages()
+        {
+            var languages = new WideLanguageServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId);
+            var translators = new TranslatorProvider(LiveUpdatePhrasesFailSafe.GetLiveUpdatePhraseProviders(languages, wide.Folders.GetLanguageCacheFolder()));
+            var swedish = translators.GetTranslator(LanguageEnum.Swedish);
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            while (swedish.GetText("Sign in¤") == "Sign in" && waited.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+
+            Assert.Equal(new[] { "Logga in", "Användarnamn", "NÄSTA" }, new[] { "Sign in¤", "{<Username>}¤", "NEXT¤" }.Select(swedish.GetText));
+            Assert.Equal("Brugernavn", translators.GetTranslator(LanguageEnum.Danish).GetText("{<Username>}¤"));
+            Assert.Equal("Username", translators.GetTranslator(LanguageEnum.English).GetText("{<Username>}¤"));
         }
 
         [Fact]

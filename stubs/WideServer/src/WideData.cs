@@ -46,6 +46,12 @@ namespace QuavoZa.WideServer
         /// The folder of the system's client files, relative to the data file.
         /// </summary>
         public string ClientFolder { get; set; }
+        /// <summary>
+        /// The folders of the system's integration server files and of the files it announces to
+        /// the launchers' common cache, relative to the data file; a system without one has none.
+        /// </summary>
+        public string IntegrationFolder { get; set; }
+        public string AnnouncedFolder { get; set; }
         public TermsOfServiceDocument TermsOfService { get; set; }
         /// <summary>
         /// The key that the system's own programs encrypt their messages with.
@@ -106,6 +112,11 @@ namespace QuavoZa.WideServer
         /// The languages that the language service offers.
         /// </summary>
         public List<LanguageEnum> Languages { get; set; } = new List<LanguageEnum>();
+        /// <summary>
+        /// Each language's translations of the launcher's own texts, by the text as the launcher
+        /// writes it.
+        /// </summary>
+        public Dictionary<LanguageEnum, Dictionary<string, string>> Phrases { get; set; } = new Dictionary<LanguageEnum, Dictionary<string, string>>();
         public List<WideGatewayKey> GatewayKeys { get; set; } = new List<WideGatewayKey>();
 
         [JsonIgnore]

@@ -4,10 +4,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using QuavoZa.Communication.Bumblebee.Language;
 using QuavoZa.Communication.Bumblebee.Language.Repository;
 using QuavoZa.Communication.Bumblebee.Network;
 using QuavoZa.Communication.Bumblebee.ServiceRelay;
 using QuavoZa.Communication.Bumblebee.Wide;
+using QuavoZa.Communication.Translator;
 
 namespace QuavoZa.WideServer
 {
@@ -15,16 +17,16 @@ namespace QuavoZa.WideServer
     {
         public static IRelayService[] Create(string dataFile, string languageFolder)
         {
-            // Each language of the data file gets a repository without phrases, so the launcher
-            // offers it and falls back to its own texts.
+            // Each language of the data file gets a repository of its phrases, each under the id
+            // that the library gives the launcher's text; the launcher falls back to its own texts
+            // for the rest.
             Directory.CreateDirectory(languageFolder);
-            foreach (var language in WideData.Load(dataFile).Languages)
+            var data = WideData.Load(dataFile);
+            foreach (var language in data.Languages)
             {
-                var file = Path.Combine(languageFolder, language + ".QuavoZaLanguage");
-                if (!File.Exists(file))
-                {
-                    File.WriteAllBytes(file, new LanguageRepository(1, language, null).ToBinary());
-                }
+                data.Phrases.TryGetValue(language, out var phrases);
+                var repository = new LanguageRepository(1, language, phrases?.Select(x => new Phrase(TranslationHelper.GetID(x.Key), x.Value)).ToArray());
+                File.WriteAllBytes(Path.Combine(languageFolder, language + ".QuavoZaLanguage"), repository.ToBinary());
             }
             var keys = new WideKeyProvider(dataFile);
             var tokens = new WideTokenContextManager(false);

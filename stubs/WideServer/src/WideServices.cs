@@ -207,9 +207,10 @@ namespace QuavoZa.WideServer
     }
 
     /// <summary>
-    /// A system's client files are the files in its ClientFolder; a file's id is taken from its
-    /// content, so a changed file is a new file to the launcher. Program databases are the debug
-    /// files.
+    /// A system's client files are the files in its ClientFolder, its integration server files and
+    /// announced files those in its IntegrationFolder and AnnouncedFolder; a file's id is taken
+    /// from its content, so a changed file is a new file to the launcher. Program databases are
+    /// the debug files.
     /// </summary>
     public class WideFileService : IWideFileService
     {
@@ -223,15 +224,24 @@ namespace QuavoZa.WideServer
 
         private IEnumerable<KeyValuePair<string, ClientFileInfo>> GetFiles(string systemId)
         {
+            return GetFiles(systemId, x => x.ClientFolder).Concat(GetFiles(systemId, x => x.IntegrationFolder)).Concat(GetFiles(systemId, x => x.AnnouncedFolder));
+        }
+
+        private IEnumerable<KeyValuePair<string, ClientFileInfo>> GetFiles(string systemId, Func<WideSystem, string> folder)
+        {
             var data = WideData.Load(_dataFile);
             var system = data.FindSystem(systemId);
             if (system == null || !data.AccessOf(data.FindUser(WideTokenContextManager.Current.Username)).Any(x => x.SystemKey == system.Key))
             {
                 throw new UnauthorizedAccessException("No access to the system {" + systemId + "}");
             }
+            if (folder(system) == null)
+            {
+                return new KeyValuePair<string, ClientFileInfo>[0];
+            }
             using (var sha = SHA256.Create())
             {
-                return Directory.GetFiles(data.GetPath(system.ClientFolder)).OrderBy(x => x).Select(path =>
+                return Directory.GetFiles(data.GetPath(folder(system))).OrderBy(x => x).Select(path =>
                 {
                     var content = File.ReadAllBytes(path);
                     return new KeyValuePair<string, ClientFileInfo>(path, new ClientFileInfo
@@ -253,13 +263,13 @@ namespace QuavoZa.WideServer
 
         public ClientFileDistribution GetClientFileDistribution(string systemId)
         {
-            var files = GetFiles(systemId).Select(x => x.Value).ToArray();
+            var files = GetFiles(systemId, x => x.ClientFolder).Select(x => x.Value).ToArray();
             return new ClientFileDistribution
             {
                 SystemId = systemId,
                 ClientFiles = files.Where(x => !x.FileName.EndsWith(DEBUG_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase)).ToArray(),
                 DebugFiles = files.Where(x => x.FileName.EndsWith(DEBUG_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase)).ToArray(),
-                IntegrationServerFiles = new ClientFileInfo[0]
+                IntegrationServerFiles = GetFiles(systemId, x => x.IntegrationFolder).Select(x => x.Value).ToArray()
             };
         }
 
@@ -281,7 +291,7 @@ namespace QuavoZa.WideServer
 
         public IEnumerable<ClientFileInfo> GetAnnouncedFiles(string systemId)
         {
-            return new ClientFileInfo[0];
+            return GetFiles(systemId, x => x.AnnouncedFolder).Select(x => x.Value).ToArray();
         }
     }
 
