@@ -34,6 +34,12 @@ namespace QuavoZa.Tests
             return new WideUserServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
         }
 
+        private WideFileServiceClient AnnasFileService()
+        {
+            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
+            return new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+        }
+
         [Fact]
         public void LogonTakesTheRightPasswordOnly()
         {
@@ -80,8 +86,7 @@ namespace QuavoZa.Tests
         [Fact]
         public void DistributionIsDownloadedToDiskAndSkippedWhenCurrent()
         {
-            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
-            var files = new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+            var files = AnnasFileService();
 
             Assert.Equal(EnsureFilesUpToDateResultEnum.Success, BinaryFileService.EnsureFilesOnDisk(wide.Folders, owner, files, "AB1234", "Acme Works", false, false));
             var bin = wide.Folders.GetSystemFolders("AB1234", "Acme Works").BinaryFiles;
@@ -102,8 +107,7 @@ namespace QuavoZa.Tests
         [Fact]
         public void IntegrationFilesJoinTheClientFilesOnlyWhenAskedFor()
         {
-            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
-            var files = new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+            var files = AnnasFileService();
             var integration = Path.Combine(wide.Folders.GetSystemFolders("AB1234", "Acme Works").BinaryFiles, "AcmeIntegration.txt");
 
             Assert.Equal(EnsureFilesUpToDateResultEnum.Success, BinaryFileService.EnsureFilesOnDisk(wide.Folders, owner, files, "AB1234", "Acme Works", false, true));
@@ -115,8 +119,7 @@ namespace QuavoZa.Tests
         [Fact]
         public void AnnouncedFilesAreDownloadedIntoTheCommonCache()
         {
-            var tokens = Tokens(Logon("anna@example.com", "anna123"), "anna@example.com", "anna123");
-            var files = new WideFileServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, tokens, tokens);
+            var files = AnnasFileService();
             var cache = wide.Folders.GetCommonFileCacheFolder();
 
             BinaryFileService.EnsureAnnouncedFilesInCache(cache, owner, "AB1234", files);

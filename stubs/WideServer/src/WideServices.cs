@@ -224,10 +224,14 @@ namespace QuavoZa.WideServer
 
         private IEnumerable<KeyValuePair<string, ClientFileInfo>> GetFiles(string systemId)
         {
-            return GetFiles(systemId, x => x.ClientFolder).Concat(GetFiles(systemId, x => x.IntegrationFolder)).Concat(GetFiles(systemId, x => x.AnnouncedFolder));
+            return GetFiles(systemId, x => x.ClientFolder, x => x.IntegrationFolder, x => x.AnnouncedFolder);
         }
 
-        private IEnumerable<KeyValuePair<string, ClientFileInfo>> GetFiles(string systemId, Func<WideSystem, string> folder)
+        /// <summary>
+        /// The files of the folders that the system names, in folder order; a folder it does not
+        /// name has none.
+        /// </summary>
+        private IEnumerable<KeyValuePair<string, ClientFileInfo>> GetFiles(string systemId, params Func<WideSystem, string>[] folders)
         {
             var data = WideData.Load(_dataFile);
             var system = data.FindSystem(systemId);
@@ -235,13 +239,10 @@ namespace QuavoZa.WideServer
             {
                 throw new UnauthorizedAccessException("No access to the system {" + systemId + "}");
             }
-            if (folder(system) == null)
-            {
-                return new KeyValuePair<string, ClientFileInfo>[0];
-            }
             using (var sha = SHA256.Create())
             {
-                return Directory.GetFiles(data.GetPath(folder(system))).OrderBy(x => x).Select(path =>
+                var paths = folders.Select(x => x(system)).Where(x => x != null).SelectMany(x => Directory.GetFiles(data.GetPath(x)).OrderBy(path => path));
+                return paths.Select(path =>
                 {
                     var content = File.ReadAllBytes(path);
                     return new KeyValuePair<string, ClientFileInfo>(path, new ClientFileInfo
