@@ -175,7 +175,7 @@ namespace QuavoZa.Tests
         {
             var token = new AccessTokenData
             {
-                SystemId = "AB1234", SystemUserId = "anna", TokenID = Guid.NewGuid(), SessionKey = Guid.NewGuid(), GlobalUserID = Guid.NewGuid(),
+                SystemId = "AB1234", SystemUserId = "anna", TokenID = new Guid("11111111-2222-3333-4444-555555555555"), SessionKey = new Guid("66666666-7777-8888-9999-aaaaaaaaaaaa"), GlobalUserID = new Guid("bbbbbbbb-cccc-dddd-eeee-ffffffffffff"),
                 AllowAnyPermission = true, WideAuthenticationToken = "tøken", Metadata = new[] { new KeyValuePair<string, string>("role", "admin") }
             };
             var binary = AccessTokenDataHelper.GetTokenBinaryData("system key", token);
@@ -186,7 +186,7 @@ namespace QuavoZa.Tests
             Assert.Equal(token.Metadata, loaded.Metadata);
             Assert.Same(loaded, AccessTokenData.GetTyped(loaded));
 
-            // Sealed with a fixed IV, so the wrong key and the tampered byte fail the same way every time.
+            // A fixed token sealed with a fixed IV, so the wrong key and the tampered byte fail the same way every time.
             var sealedToken = AccessTokenDataHelper.GetEncryption("system key").Encrypt(AccessTokenData.ToBinary(token), new Guid("0f1e2d3c-4b5a-6978-8796-a5b4c3d2e1f0"));
             Assert.True(AccessTokenDataHelper.TryLoadTokenData("system key", sealedToken, out loaded));
             Assert.False(AccessTokenDataHelper.TryLoadTokenData("other key", sealedToken, out var none));
