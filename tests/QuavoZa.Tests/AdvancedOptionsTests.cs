@@ -28,34 +28,37 @@ namespace QuavoZa.Tests
         [Fact]
         public void ChosenSystemUserAndPermissionReachTheStartParameters()
         {
-            var parameters = SignedIn("anna@example.com", "anna123");
-            var committed = false;
-            using (var page = new AdvancedOptionsPage())
+            UiDriver.OnUiThread(() =>
             {
-                page.Init(parameters, () => committed = true, () => { }, new OtherActionsCallback(owner, parameters));
-                var combos = page.Controls.OfType<ComboBox>().ToArray();
-                var system = combos[0];
-                system.SelectedItem = system.Items.Cast<SystemInfo>().Single(x => x.Key == "AB1234");
-                Assert.True(combos[3].Enabled);
-                combos[3].SelectedItem = combos[3].Items.Cast<SystemUser>().Single(x => x.NameInSystem == "Night operator");
-                Assert.Equal(new[] { "Default", "Planner", "ReadOnly", "All" }, combos[4].Items.Cast<SystemPermission>().Select(x => x.Id));
-                combos[4].SelectedItem = combos[4].Items.Cast<SystemPermission>().Last();
-                page.Commit();
+                var parameters = SignedIn("anna@example.com", "anna123");
+                var committed = false;
+                using (var page = new AdvancedOptionsPage())
+                {
+                    page.Init(parameters, () => committed = true, () => { }, new OtherActionsCallback(owner, parameters));
+                    var combos = page.Controls.OfType<ComboBox>().ToArray();
+                    var system = combos[0];
+                    system.SelectedItem = system.Items.Cast<SystemInfo>().Single(x => x.Key == "AB1234");
+                    Assert.True(combos[3].Enabled);
+                    combos[3].SelectedItem = combos[3].Items.Cast<SystemUser>().Single(x => x.NameInSystem == "Night operator");
+                    Assert.Equal(new[] { "Default", "Planner", "ReadOnly", "All" }, combos[4].Items.Cast<SystemPermission>().Select(x => x.Id));
+                    combos[4].SelectedItem = combos[4].Items.Cast<SystemPermission>().Last();
+                    page.Commit();
 
-                Assert.True(committed);
-                Assert.Equal("AB1234", parameters.SystemId);
-                Assert.Equal("operator", parameters.ImpersonateUserID);
-                Assert.True(parameters.FullPermission);
-                Assert.False(parameters.DefaultPermission);
-                Assert.False(parameters.ShowAdvancedOptions);
+                    Assert.True(committed);
+                    Assert.Equal("AB1234", parameters.SystemId);
+                    Assert.Equal("operator", parameters.ImpersonateUserID);
+                    Assert.True(parameters.FullPermission);
+                    Assert.False(parameters.DefaultPermission);
+                    Assert.False(parameters.ShowAdvancedOptions);
 
-                system.SelectedItem = system.Items.Cast<SystemInfo>().Single(x => x.Key == "CD5678");
-                Assert.False(combos[3].Enabled);
-                Assert.Equal(new[] { "Default" }, combos[4].Items.Cast<SystemPermission>().Select(x => x.Id));
-                page.Commit();
-                Assert.Equal(string.Empty, parameters.ImpersonateUserID);
-                Assert.True(parameters.DefaultPermission);
-            }
+                    system.SelectedItem = system.Items.Cast<SystemInfo>().Single(x => x.Key == "CD5678");
+                    Assert.False(combos[3].Enabled);
+                    Assert.Equal(new[] { "Default" }, combos[4].Items.Cast<SystemPermission>().Select(x => x.Id));
+                    page.Commit();
+                    Assert.Equal(string.Empty, parameters.ImpersonateUserID);
+                    Assert.True(parameters.DefaultPermission);
+                }
+            });
         }
 
         [Fact]

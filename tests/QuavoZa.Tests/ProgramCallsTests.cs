@@ -87,57 +87,63 @@ namespace QuavoZa.Tests
         [Fact]
         public void VerifyAccessToSystemSignsInAcceptsTheTermsAndGivesAWorkingToken()
         {
-            var messages = new List<string>();
-            UiDriver.WhenOpen<LauncherWindow>(window =>
+            UiDriver.OnUiThread(() =>
             {
-                var login = UiDriver.Find<LoginPage>(window);
-                if (login == null) return false;
-                var boxes = login.Controls.OfType<TextBox>().ToArray();
-                boxes.Single(x => x.Visible).Text = "anna@example.com";
-                login.Commit();
-                boxes.Single(x => x.UseSystemPasswordChar || x.PasswordChar != '\0').Text = "anna123";
-                login.Commit();
-                UiDriver.WhenOpen<LauncherWindow>(w =>
+                var messages = new List<string>();
+                UiDriver.WhenOpen<LauncherWindow>(window =>
                 {
-                    var terms = UiDriver.Find<AcceptTermsOfServicePage>(w);
-                    terms?.Commit();
-                    return terms != null;
+                    var login = UiDriver.Find<LoginPage>(window);
+                    if (login == null) return false;
+                    var boxes = login.Controls.OfType<TextBox>().ToArray();
+                    boxes.Single(x => x.Visible).Text = "anna@example.com";
+                    login.Commit();
+                    boxes.Single(x => x.UseSystemPasswordChar || x.PasswordChar != '\0').Text = "anna123";
+                    login.Commit();
+                    UiDriver.WhenOpen<LauncherWindow>(w =>
+                    {
+                        var terms = UiDriver.Find<AcceptTermsOfServicePage>(w);
+                        terms?.Commit();
+                        return terms != null;
+                    });
+                    return true;
                 });
-                return true;
+
+                var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "AB1234", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
+
+                Assert.Empty(messages);
+                Assert.True(result.Success);
+                Assert.Equal("AB1234", result.UserAccess.System.Key);
+                var users = new WideUserServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, result.AuthenticationResult, result);
+                Assert.Equal("Andersson", users.GetUserInformation(LanguageEnum.English).Result.LastName);
+                Assert.Null(users.GetUserToSystemAccess("AB1234").Result.PendingTermsOfServiceAccept);
             });
-
-            var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "AB1234", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
-
-            Assert.Empty(messages);
-            Assert.True(result.Success);
-            Assert.Equal("AB1234", result.UserAccess.System.Key);
-            var users = new WideUserServiceClient(wide.Link, WideFixture.WideUri, owner.ClientId, result.AuthenticationResult, result);
-            Assert.Equal("Andersson", users.GetUserInformation(LanguageEnum.English).Result.LastName);
-            Assert.Null(users.GetUserToSystemAccess("AB1234").Result.PendingTermsOfServiceAccept);
         }
 
         [Fact]
         public void VerifyAccessToSystemTakesAnSsoUserToTheSignInProvider()
         {
-            var messages = new List<string>();
-            UiDriver.WhenOpen<LauncherWindow>(window =>
+            UiDriver.OnUiThread(() =>
             {
-                var login = UiDriver.Find<LoginPage>(window);
-                if (login == null) return false;
-                login.Controls.OfType<TextBox>().Single(x => x.Visible).Text = "sso@example.com";
-                login.Commit();
-                window.Close();
-                return true;
+                var messages = new List<string>();
+                UiDriver.WhenOpen<LauncherWindow>(window =>
+                {
+                    var login = UiDriver.Find<LoginPage>(window);
+                    if (login == null) return false;
+                    login.Controls.OfType<TextBox>().Single(x => x.Visible).Text = "sso@example.com";
+                    login.Commit();
+                    window.Close();
+                    return true;
+                });
+
+                var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "CD5678", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
+
+                // What the provider at the launcher's SSO settings answers this user, asked directly.
+                var provider = new AuthenticationContext(SsoState.DEFAULT_SSO_AUTHORITY).AcquireTokenAsync(SsoState.DEFAULT_SSO_RESOURCE_ID, SsoState.DEFAULT_SSO_CLIENT_ID, SsoState.DEFAULT_SSO_REDIRECT_URI,
+                    new PlatformParameters(PromptBehavior.Auto), new UserIdentifier("sso@example.com", UserIdentifierType.OptionalDisplayableId));
+                var error = Assert.Throws<AggregateException>(() => provider.Wait()).InnerException;
+                Assert.Equal(new[] { "External authentication provider reported an error: " + error.Message }, messages);
+                Assert.Null(result.AuthenticationResult);
             });
-
-            var result = VerifySystemAccessService.VerifyAccessToSystem(null, "", wide.Link, WideFixture.WideUri, new string[0], "CD5678", owner.ClientId, messages.Add, q => FeedbackAnswerEnum.No);
-
-            // What the provider at the launcher's SSO settings answers this user, asked directly.
-            var provider = new AuthenticationContext(SsoState.DEFAULT_SSO_AUTHORITY).AcquireTokenAsync(SsoState.DEFAULT_SSO_RESOURCE_ID, SsoState.DEFAULT_SSO_CLIENT_ID, SsoState.DEFAULT_SSO_REDIRECT_URI,
-                new PlatformParameters(PromptBehavior.Auto), new UserIdentifier("sso@example.com", UserIdentifierType.OptionalDisplayableId));
-            var error = Assert.Throws<AggregateException>(() => provider.Wait()).InnerException;
-            Assert.Equal(new[] { "External authentication provider reported an error: " + error.Message }, messages);
-            Assert.Null(result.AuthenticationResult);
         }
 
         [Fact]
@@ -161,21 +167,24 @@ namespace QuavoZa.Tests
         [Fact]
         public void PasswordFormGivesTheTypedPasswordOrNothingWhenClosed()
         {
-            UiDriver.WhenOpen<PasswordForm>(form =>
+            UiDriver.OnUiThread(() =>
             {
-                UiDriver.Find<TextBox>(form).Text = "s3cret";
-                ((IButtonControl)form.AcceptButton).PerformClick();
-                return true;
-            });
-            Assert.Equal((true, "s3cret"), PasswordForm.GetPassword(null));
+                UiDriver.WhenOpen<PasswordForm>(form =>
+                {
+                    UiDriver.Find<TextBox>(form).Text = "s3cret";
+                    ((IButtonControl)form.AcceptButton).PerformClick();
+                    return true;
+                });
+                Assert.Equal((true, "s3cret"), PasswordForm.GetPassword(null));
 
-            UiDriver.WhenOpen<PasswordForm>(form =>
-            {
-                UiDriver.Find<TextBox>(form).Text = "typed";
-                form.Close();
-                return true;
+                UiDriver.WhenOpen<PasswordForm>(form =>
+                {
+                    UiDriver.Find<TextBox>(form).Text = "typed";
+                    form.Close();
+                    return true;
+                });
+                Assert.Equal((false, ""), PasswordForm.GetPassword(null));
             });
-            Assert.Equal((false, ""), PasswordForm.GetPassword(null));
         }
     }
 }

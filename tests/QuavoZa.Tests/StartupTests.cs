@@ -62,20 +62,23 @@ namespace QuavoZa.Tests
         [Fact]
         public void LauncherWindowShowsOnePageAtATime()
         {
-            using (var window = new LauncherWindow())
+            UiDriver.OnUiThread(() =>
             {
-                var page = new CannotStartPage();
-                page.Init("No network", () => { });
-                window.ShowContent(page, LauncherPageFormatEnum.WithLogotype);
-                Assert.Same(window, page.FindForm());
+                using (var window = new LauncherWindow())
+                {
+                    var page = new CannotStartPage();
+                    page.Init("No network", () => { });
+                    window.ShowContent(page, LauncherPageFormatEnum.WithLogotype);
+                    Assert.Same(window, page.FindForm());
 
-                window.ShowProgress("Starting QuavoZa¤", new[] { "Calling entry point...¤" });
-                Assert.True(page.IsDisposed);
-                Assert.IsType<ProgressPage>(window.Controls.Cast<Control>().SelectMany(x => x.Controls.Cast<Control>()).Single());
+                    window.ShowProgress("Starting QuavoZa¤", new[] { "Calling entry point...¤" });
+                    Assert.True(page.IsDisposed);
+                    Assert.IsType<ProgressPage>(window.Controls.Cast<Control>().SelectMany(x => x.Controls.Cast<Control>()).Single());
 
-                window.ClearContent();
-                Assert.Empty(window.Controls.Cast<Control>().SelectMany(x => x.Controls.Cast<Control>()));
-            }
+                    window.ClearContent();
+                    Assert.Empty(window.Controls.Cast<Control>().SelectMany(x => x.Controls.Cast<Control>()));
+                }
+            });
         }
     }
 }
