@@ -118,7 +118,8 @@ namespace QuavoZa.StandInClient
 
         /// <summary>
         /// Runs the scheme's actions in turn, one each pulse, on a background thread for as long
-        /// as the scheme is Active (a Pause waits), tracing each action and its time.
+        /// as the scheme is Active (a Pause waits), tracing each action and its time; at Exit it
+        /// ends the launcher's process, as closing the client's window does.
         /// </summary>
         public void ActivateRobot(IRobotScheme scheme)
         {
@@ -138,6 +139,7 @@ namespace QuavoZa.StandInClient
                     Thread.Sleep(scheme.PulseInterval);
                 }
                 scheme.Trace(SimulatorConfiguration.TraceTypeEnum.Information, "Exit", "Robot stopped after " + next + " actions");
+                _ownerProcess.Exit();
             }) { IsBackground = true, Name = "Robot" }.Start();
         }
     }

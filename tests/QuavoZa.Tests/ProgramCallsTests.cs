@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
+using Newtonsoft.Json.Linq;
 using QuavoZa.Communication;
 using QuavoZa.Communication.Bumblebee.Wide;
+using QuavoZa.SqlServer;
 using QuavoZa.Startup;
 using QuavoZa.Startup.Bumblebee;
 using QuavoZa.Startup.Bumblebee.Client;
 using QuavoZa.Startup.Bumblebee.Disk;
-using QuavoZa.Startup.Bumblebee.Testing;
 using QuavoZa.Startup.Bumblebee.UI;
 using QuavoZa.Startup.Bumblebee.UI.Pages;
 using Xunit;
@@ -58,30 +59,53 @@ namespace QuavoZa.Tests
             Assert.Contains("does not have access to system {AB1234}", Assert.Throws<Exception>(() => StartupService.LoadIntegrationService(owner, Parameters("bert@example.com", "bert123", "AB1234"), wide.Link)).Message);
         }
 
+        /// <summary>
+        /// The robot's tables in a copy of the SQL Server stand-in's data file, served on a free
+        /// loopback port, and the connection string that reaches them.
+        /// </summary>
+        private string RobotTables(Action<JObject> change, out string dataFile)
+        {
+            var data = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(WideFixture.RepositoryRoot, "stubs", "SqlServer", "robot.json")));
+            change(data);
+            dataFile = System.IO.Path.Combine(wide.Folders.Root, "robot.json");
+            System.IO.File.WriteAllText(dataFile, data.ToString());
+            var server = new TdsServer(new RobotDatabase(dataFile), 0);
+            return "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=QuavoZaRobot;User ID=robot;Password=robot";
+        }
+
+        private static string[] LogRows(string dataFile)
+        {
+            return JObject.Parse(System.IO.File.ReadAllText(dataFile))["tLog"].Select(x => x["ConfigKey"] + ":" + x["Action"] + ":" + x["TraceKey"]).ToArray();
+        }
+
         [Fact]
-        public void StandInClientRunsTheRobotSchemeAtItsPulse()
+        public void InvokeRobotRunsTheConfiguredActionsLogsThemAndEnds()
         {
             var folders = launcherFolders.Value;
-            var traces = new List<string>();
-            var done = new System.Threading.ManualResetEventSlim();
-            var scheme = new RobotScheme(new[] { SimulatorConfiguration.SimulatorActionEnum.OpenCard, SimulatorConfiguration.SimulatorActionEnum.QuickSearch }, TimeSpan.FromMilliseconds(20), (type, key, info, time) =>
-            {
-                lock (traces)
-                {
-                    traces.Add(type + ":" + key + ":" + time.HasValue);
-                    if (traces.Count == 3) done.Set();
-                }
-            });
+            // acme-pulse's run is cut from 15 to 6 seconds.
+            var connection = RobotTables(data => data["tConfiguration"][0]["TimeOutMinutes"] = 0.1, out var dataFile);
 
-            var host = StartupService.LoadIntegrationService(owner, Parameters("anna@example.com", "anna123", "CD5678"), wide.Link);
-            var entryPoint = (IEntryPoint)host.GetType().Assembly.GetType("QuavoZa.StandInClient.StandInEntryPoint").GetConstructor(Type.EmptyTypes).Invoke(null);
-            entryPoint.ActivateRobot(scheme);
+            StartupService.InvokeRobot(owner, connection, "acme-pulse", wide.Link);
 
-            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-            lock (traces)
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            while (!owner.Exited && waited.Elapsed < TimeSpan.FromSeconds(60))
             {
-                Assert.Equal(new[] { "PulseAction:OpenCard:True", "PulseAction:QuickSearch:True", "PulseAction:OpenCard:True" }, traces.Take(3));
+                System.Threading.Thread.Sleep(100);
             }
+            Assert.True(owner.Exited);
+            var log = LogRows(dataFile);
+            Assert.Equal(new[] { "contoso-update:PulseAction:UpdateItem", "acme-pulse:PulseAction:OpenCard", "acme-pulse:PulseAction:QuickSearch", "acme-pulse:PulseAction:MoveToNextSelection" }, log.Take(4));
+            Assert.Equal("acme-pulse:Information:Exit", log.Last());
+        }
+
+        [Fact]
+        public void SimulatorConfigurationNeedsItsRowAndClearsTheLogOnlyWhenAsked()
+        {
+            var connection = RobotTables(data => data["tConfiguration"][1]["SimulatorActionSequence"] = "OpenCard,Dance", out var dataFile);
+
+            Assert.Equal("Can not find simulation configuration for {nokey}", Assert.Throws<Exception>(() => new SimulatorConfiguration(connection, "nokey")).Message);
+            Assert.Equal("Unknown action {Dance} in configuration", Assert.Throws<Exception>(() => new SimulatorConfiguration(connection, "contoso-update")).Message);
+            Assert.Equal(new[] { "acme-pulse:PulseAction:OpenCard", "contoso-update:PulseAction:UpdateItem" }, LogRows(dataFile));
         }
 
         [Fact]
