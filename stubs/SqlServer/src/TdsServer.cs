@@ -62,8 +62,9 @@ namespace QuavoZa.SqlServer
 
         public static void Main(string[] args)
         {
-            var server = new TdsServer(new RobotDatabase(Path.GetFullPath(args[1])), int.Parse(args[0]));
-            Console.WriteLine("SQL Server stand-in: 127.0.0.1," + server.Port + " (data: " + Path.GetFullPath(args[1]) + ")");
+            var dataFile = Path.GetFullPath(args[1]);
+            var server = new TdsServer(new RobotDatabase(dataFile), int.Parse(args[0]));
+            Console.WriteLine("SQL Server stand-in: 127.0.0.1," + server.Port + " (data: " + dataFile + ")");
             Thread.Sleep(Timeout.Infinite);
         }
 
