@@ -88,7 +88,8 @@ namespace QuavoZa.Communication
                 }
                 catch
                 {
-                    
+                    // A length beyond the data means the data is cut short, not an empty array.
+                    throw;
                 }
                 index += arrayLength;
 

@@ -107,9 +107,16 @@ namespace QuavoZa.Communication
             message.Attachments.Add(new Attachment(stream, selectAttachementNames[i]));
       }
         // Send the mail
-        smtpClient.Send(message);
-        // Release the attachments and their streams
-        message.Dispose();
+        try
+        {
+          smtpClient.Send(message);
+        }
+        finally
+        {
+          // Release the attachments and their streams, and the connection, sent or not
+          message.Dispose();
+          smtpClient.Dispose();
+        }
       
     }
     #endregion

@@ -97,7 +97,9 @@ namespace QuavoZa.Communication
         {
             if (this.algorithm == EncryptionAlgorithmEnum.PlainText)
             {
-                return data;
+                byte[] plain = new byte[length];
+                Buffer.BlockCopy(data, offset, plain, 0, length);
+                return plain;
             }
 
             byte[] vIVByteArray = new byte[16];

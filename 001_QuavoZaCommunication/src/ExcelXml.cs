@@ -69,8 +69,8 @@ namespace QuavoZa.Communication {
 			// row with ss:Index="2" instead. In that case the heading is the first stored row, so
 			// reading starts at index 0.
 			int startRow = 1;
-			eds.SheetCaption = XML.DecodeXML(XML.GetAttributeValue(worksheet, "ss:Name", String.Empty));
-			eds.SheetKey = XML.DecodeXML(XML.GetAttributeValue(worksheet, "Key", String.Empty));
+			eds.SheetCaption = XML.GetAttributeValue(worksheet, "ss:Name", String.Empty);
+			eds.SheetKey = XML.GetAttributeValue(worksheet, "Key", String.Empty);
 			eds.MetaData = GetXmlNodeInnerTextByName(worksheet, "ss:MetaData", nsmgr, String.Empty);
 
 			XmlNodeList rows = worksheet.SelectNodes("ss:Table/ss:Row", nsmgr);
@@ -118,8 +118,8 @@ namespace QuavoZa.Communication {
 			int cellNum = 0;
 			int tmpVal = -1;
 
-			est.SheetCaption = XML.DecodeXML(XML.GetAttributeValue(worksheet, "ss:Name", String.Empty));
-			est.SheetKey = XML.DecodeXML(XML.GetAttributeValue(worksheet, "Key", String.Empty));
+			est.SheetCaption = XML.GetAttributeValue(worksheet, "ss:Name", String.Empty);
+			est.SheetKey = XML.GetAttributeValue(worksheet, "Key", String.Empty);
 			est.MetaData = GetXmlNodeInnerTextByName(worksheet, "ss:MetaData", nsmgr, String.Empty);
 
 			XmlNodeList rows = worksheet.SelectNodes("ss:Table/ss:Row", nsmgr);
@@ -214,7 +214,8 @@ namespace QuavoZa.Communication {
 		/// <param name="defaultValue">The value if the node doesn't exists or is unassigned.</param>
 		/// <returns>Either the inner text of the node or the given defaultValue</returns>
 		static string GetXmlNodeInnerTextByName(XmlNode selectNode, string xpath, XmlNamespaceManager nsmgr, string defaultValue) {
-			return GetXmlNodeInnerTextByName(selectNode, xpath, nsmgr, defaultValue, true);
+			// The parser has already decoded the inner text once.
+			return GetXmlNodeInnerTextByName(selectNode, xpath, nsmgr, defaultValue, false);
 		}
 		/// <summary>
 		/// A missing node, a null selectNode and empty inner text all return defaultValue.

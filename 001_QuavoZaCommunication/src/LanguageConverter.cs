@@ -175,7 +175,7 @@ namespace QuavoZa.Communication
         }
         else
         {
-          selectedCultureID = CultureLCIDEnum.EnglishUnitedStates;
+          selectedCultureID = (CultureLCIDEnum)CultureInfo.CreateSpecificCulture(new CultureInfo((int)selectedCultureID).Name).LCID;
         }
       }
       return (int)selectedCultureID;

@@ -123,7 +123,7 @@ namespace QuavoZa.Communication
             {
                 return detail.FileID.ToString() +
                     "\t" +
-                    System.IO.Path.Combine("foo", detail.Path, detail.Name);
+                    System.IO.Path.Combine("foo", detail.Path ?? string.Empty, detail.Name ?? string.Empty);
             }
         }
 
@@ -147,7 +147,7 @@ namespace QuavoZa.Communication
             arr.Add(ID.ToByteArray());
             arr.Add(Encoding.UTF8.GetBytes(KeyName));
             var lstFileBinaries = new List<byte[]>();
-            foreach (FileDetail fd in FileDetails) {
+            foreach (IFileDetail fd in FileDetails) {
                 lstFileBinaries.Add(FileDetail.ToBinary(fd));
             }
             arr.Add(BinaryJoiner.ToOneArray(lstFileBinaries));
@@ -182,8 +182,8 @@ namespace QuavoZa.Communication
         private static bool areFileDetailArrsEqual(IFileDetail[] arr1, IFileDetail[] arr2)
         {
             if (arr1.Select(x => x.FileID).SequenceEqual(arr2.Select(x => x.FileID))) {
-                if (arr1.Select(x => x.Name.ToLower()).SequenceEqual(arr2.Select(x => x.Name.ToLower()))) {
-                    return arr1.Select(x => x.Path.ToLower()).SequenceEqual(arr2.Select(x => x.Path.ToLower()));
+                if (arr1.Select(x => (x.Name ?? string.Empty).ToLower()).SequenceEqual(arr2.Select(x => (x.Name ?? string.Empty).ToLower()))) {
+                    return arr1.Select(x => (x.Path ?? string.Empty).ToLower()).SequenceEqual(arr2.Select(x => (x.Path ?? string.Empty).ToLower()));
                 }
             }
             return false;

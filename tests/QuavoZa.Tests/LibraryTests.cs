@@ -136,6 +136,7 @@ namespace QuavoZa.Tests
             }
             Assert.Equal(Encryption.GetPasswordHash("pw"), Encryption.GetPasswordHash("pw"));
             Assert.NotEqual(Encryption.GetPasswordHash("pw"), Encryption.GetPasswordHash("pW"));
+            Assert.Equal(new byte[] { 2, 3 }, new Encryption(EncryptionAlgorithmEnum.PlainText, Guid.Empty).Decrypt(new byte[] { 1, 2, 3, 4 }, 1, 2));
             Assert.Equal(Guid.Empty, Encryption.KeyFromPhrase(""));
             Assert.Equal(Encryption.KeyFromPhrase("a long phrase that is folded"), Encryption.KeyFromPhrase("a long phrase that is folded"));
             Assert.NotEqual(Encryption.GetChecksum(data), Encryption.GetChecksum(new byte[] { 1 }));
@@ -243,6 +244,7 @@ namespace QuavoZa.Tests
         {
             Assert.Equal(LanguageEnum.Swedish, LanguageConverter.GetLanguage(1053));
             Assert.Equal(LanguageEnum.English, LanguageConverter.GetLanguage(-5));
+            Assert.Equal(2052, LanguageConverter.GetCultureID(LanguageEnum.SimplifiedChinese));
             Assert.Equal("Swedish (Finland)", LanguageConverter.GetMoreFriendlyName(LanguageEnum.SwedishFinland));
             Assert.DoesNotContain(LanguageEnum.Default, LanguageConverter.GetRealLanguages());
 
@@ -310,6 +312,8 @@ namespace QuavoZa.Tests
             Assert.EndsWith(".log", path);
             Directory.CreateDirectory(Path.GetDirectoryName(path)); // the launcher's FolderService makes it on a user's machine
             logger.Debug($"debug {42}");
+            logger.Fatal($"fatal is on by default");
+            logger.IsErrorEnabled = false;
             logger.Error($"error is off");
             logger.IsErrorEnabled = true;
             logger.Error($"error is on", new InvalidOperationException("boom"));
@@ -318,7 +322,15 @@ namespace QuavoZa.Tests
             QuavoZaLogManager.GetLogger(typeof(LibraryTests)).Debug($"through the manager");
 
             var lines = File.ReadAllLines(path);
-            Assert.Equal(new[] { "debug 42", "error is on", "Exception thrown: System.InvalidOperationException, boom", "through the manager" }, lines);
+            Assert.Equal(new[] { "debug 42", "fatal is on by default", "error is on", "Exception thrown: System.InvalidOperationException, boom", "through the manager" }, lines);
+
+            // A logger on a writer has no config, and threads logging together keep their lines whole.
+            var text = new StringBuilder();
+            var shared = new QuavoZaDefaultLogger(text);
+            Assert.Null(shared.GetConfig());
+            System.Threading.Tasks.Parallel.For(0, 2000, i => shared.Info($"line {i} of the shared log"));
+            var written = text.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(Enumerable.Range(0, 2000).Select(i => $"line {i} of the shared log"), written.OrderBy(x => int.Parse(x.Split(' ')[1])));
         }
     }
 }

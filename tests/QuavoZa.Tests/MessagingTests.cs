@@ -66,6 +66,16 @@ namespace QuavoZa.Tests
                 Assert.Equal(ServiceUri.ToString(), client.GetCurrentAddress());
                 Assert.Equal(ConnectionStatusEnum.Connected, client.Status);
             }
+            using (var client = new BinaryClient(ServiceUri))
+            {
+                // An address that is online from the start connects without a test being asked for.
+                var waited = System.Diagnostics.Stopwatch.StartNew();
+                while (client.Status != ConnectionStatusEnum.Connected && waited.Elapsed < TimeSpan.FromSeconds(10))
+                {
+                    System.Threading.Thread.Sleep(10);
+                }
+                Assert.Equal(ConnectionStatusEnum.Connected, client.Status);
+            }
 
             var protocol = new HttpProtocolClient();
             protocol.Init(ServiceUri);

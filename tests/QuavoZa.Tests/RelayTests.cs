@@ -48,6 +48,29 @@ namespace QuavoZa.Tests
         }
 
         [Fact]
+        public void BinarySocketClientSendsTheCallIdThatTheServerReads()
+        {
+            var url = "http://127.0.0.1:" + WideServerProcess.FreePort() + "/wide/";
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            try
+            {
+                var received = listener.GetContextAsync();
+                var call = System.Threading.Tasks.Task.Run(() => new BinarySocketClient().GetSendData(new Uri(url + "bumblebeeservice.aspx"), TimeSpan.FromSeconds(5), Guid.NewGuid(), 7, new byte[] { 1 }));
+                Assert.True(received.Wait(TimeSpan.FromSeconds(10)));
+                var headers = received.Result.Request.Headers;
+                Assert.Equal(7, BinaryServerHelper.Receive("POST", new byte[] { 1 }, headers[BinaryServerHelper.TIMEOUT_HEADER], headers[BinaryServerHelper.CLIENT_ID_HEADER], headers[BinaryServerHelper.CALL_ID_HEADER]).CallId);
+                received.Result.Response.Close();
+                call.Wait(TimeSpan.FromSeconds(10));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void SecureRelayLogonWithTheRightPasswordReachesTheService()
         {
             var result = AuthenticationClient().Logon("anna", "secret");

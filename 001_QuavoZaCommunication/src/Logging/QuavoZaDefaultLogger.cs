@@ -28,7 +28,7 @@ namespace QuavoZa.Communication.Logging
 		/// <summary>
 		/// Enables or disables info-level diagnostics.
 		/// </summary>
-		public bool IsInfoEnabled { get; set; }
+		public bool IsInfoEnabled { get; set; } = true;
 
 		/// <summary>
 		/// Enables or disables debug-level diagnostics.
@@ -38,17 +38,17 @@ namespace QuavoZa.Communication.Logging
 		/// <summary>
 		/// Enables or disables warn-level diagnostics.
 		/// </summary>
-		public bool IsWarnEnabled { get; set; }
+		public bool IsWarnEnabled { get; set; } = true;
 
 		/// <summary>
 		/// Enables or disables error-level diagnostics.
 		/// </summary>
-		public bool IsErrorEnabled { get; set; }
+		public bool IsErrorEnabled { get; set; } = true;
 
 		/// <summary>
 		/// Enables or disables fatal-level diagnostics.
 		/// </summary>
-		public bool IsFatalEnabled { get; set; }
+		public bool IsFatalEnabled { get; set; } = true;
 
 		/// <summary>
 		/// Gets the configuration.
@@ -56,9 +56,9 @@ namespace QuavoZa.Communication.Logging
 		/// <returns>The configuration.</returns>
 		public QuavoZaLogConfig GetConfig()
 		{
-			// Only the config-provider constructor sets config; after the writer constructors it
-			// is null.
-			return this.config.Value;
+			// Only the config-provider constructor sets config; after the writer constructors this
+			// returns null.
+			return this.config?.Value;
 		}
 
 		public QuavoZaDefaultLogger(StringBuilder builder)
@@ -108,28 +108,32 @@ namespace QuavoZa.Communication.Logging
 			try
 			{
 				var tw = this.writer.Value;
-				// With no provider the current culture formats the holes, so $"{1.5}" becomes
-				// "1,5" under a culture with a decimal comma.
-				var serializedMessage = message.ToString(formatProvider ?? CultureInfo.CurrentCulture);
-				tw.WriteLine(serializedMessage);
-
-				if (exception != null)
+				// One message at a time, so the lines of threads that log together stay whole.
+				lock (tw)
 				{
-					tw.WriteLine($"Exception thrown: {exception.GetType().FullName}, {exception.Message}");
+					// With no provider the current culture formats the holes, so $"{1.5}" becomes
+					// "1,5" under a culture with a decimal comma.
+					var serializedMessage = message.ToString(formatProvider ?? CultureInfo.CurrentCulture);
+					tw.WriteLine(serializedMessage);
 
-
-					// StackTrace is null for an exception that was created but never thrown, so
-					// only the type and message line appear.
-					var st = exception.StackTrace;
-					if (!string.IsNullOrEmpty(st))
+					if (exception != null)
 					{
-						tw.WriteLine(st);
-					}
-				}
+						tw.WriteLine($"Exception thrown: {exception.GetType().FullName}, {exception.Message}");
 
-				// Flushing each message keeps the file complete even though the writer is never
-				// disposed here.
-				tw.Flush();
+
+						// StackTrace is null for an exception that was created but never thrown, so
+						// only the type and message line appear.
+						var st = exception.StackTrace;
+						if (!string.IsNullOrEmpty(st))
+						{
+							tw.WriteLine(st);
+						}
+					}
+
+					// Flushing each message keeps the file complete even though the writer is never
+					// disposed here.
+					tw.Flush();
+				}
 			}
 			catch
 			{
@@ -139,7 +143,7 @@ namespace QuavoZa.Communication.Logging
 
 		public void Debug(FormattableString message)
 		{
-			// Debug is the only level on by default; the other four start false.
+			// All five levels are on by default.
 			this.Log(IsDebugEnabled, message, null, null);
 		}
 

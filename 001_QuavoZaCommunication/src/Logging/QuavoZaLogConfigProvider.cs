@@ -46,12 +46,13 @@ namespace QuavoZa.Communication.Logging
                 }
                 else if (rawFolder.Contains("\\"))
                 {
-                    // Splits at the first backslash only. Example: "C:\logs\app.log" gives folder
-                    // "C:" and file "logs\app.log", which Combine rejoins as "C:\logs\app.log".
+                    // Splits at the first backslash only and keeps it on the folder. Example:
+                    // "C:\logs\app.log" gives folder "C:\" and file "logs\app.log", which Combine
+                    // rejoins as "C:\logs\app.log".
                     var parts = rawFolder.Split("\\".ToCharArray(), 2);
                     var x1 = parts[0];
                     var x2 = parts[1];
-                    folder = x1;
+                    folder = x1 + "\\";
                     fileName = x2;
                 }
                 else

@@ -79,7 +79,8 @@ namespace QuavoZa.Communication.Net
 
         void updateAverageStatusRoundtrip(int roundTripMs) {
             lock (lockAverageStatusRoundtrip) {
-                if (averageStatusRoundtrip.TotalMinutes > 0) {
+                // The first sample replaces the one hour start value; later ones are averaged in.
+                if (averageStatusRoundtrip.TotalHours >= 1) {
                     averageStatusRoundtrip = new TimeSpan(0,0,0,0, roundTripMs);
                 } else {
                     averageStatusRoundtrip = new TimeSpan(0,0,0,0,((int)averageStatusRoundtrip.TotalMilliseconds * 3 + roundTripMs) / 4);

@@ -153,7 +153,16 @@ namespace QuavoZa.Communication.Net
                         {
                             // This releases the connection for reuse only on success, because the
                             // catch path clears the variable first.
-                            connectionCache.TryRelease(connection);
+                            // A connection from a cache that Reset has replaced is not in the
+                            // current cache, so it is disposed instead of released.
+                            if (connectionCache.InUse(connection))
+                            {
+                                connectionCache.TryRelease(connection);
+                            }
+                            else
+                            {
+                                connectionCache.TryDispose(connection);
+                            }
                         }
                         connection = null;
                     }
@@ -275,8 +284,9 @@ namespace QuavoZa.Communication.Net
         {
             lock (connectionCache)
             {
-                // Replacing the cache drops the old connections without disposing them. Because
-                // the cache is static, this affects every instance.
+                // The old cache's free connections are disposed; the ones in use are disposed when
+                // they come back. Because the cache is static, this affects every instance.
+                connectionCache.Clean(0, false);
                 connectionCache = new InMemoryCache<IHttpClientConnection>();
             }
         }

@@ -112,7 +112,7 @@ namespace QuavoZa.Communication.Net
 		}
 
 		/// <summary>
-		/// Polls every millisecond until a reply, an error or the timeout. The cancelator argument
+		/// Polls every millisecond, without holding the lock, until a reply, an error or the timeout. The cancelator argument
 		/// is not read here.
 		/// </summary>
 		internal string GetRawString(string uploadString, TimeSpan timeOut, object selectSocketCancelator)
@@ -140,7 +140,8 @@ namespace QuavoZa.Communication.Net
 
 					if (lastString == null)
 					{
-						Thread.Sleep(1);
+						// Wait gives up the lock while it waits, so the worker can store its reply.
+						Monitor.Wait(lockLastBuffer, 1);
 						continue;
 					}
 					goon = true;
@@ -187,7 +188,7 @@ namespace QuavoZa.Communication.Net
 
 					if (lastBuffer == null)
 					{
-						Thread.Sleep(1);
+						Monitor.Wait(lockLastBuffer, 1);
 						continue;
 					}
 					goon = true;

@@ -239,16 +239,18 @@ namespace QuavoZa.Communication.Bumblebee.Language
             }
             internal void BeginLoad()
             {
-                // The error and completion callbacks are empty, so a failure of the service call
-                // leaves the container without phrases and nothing is reported.
+                // The downloads and file writes run in the background too. The error and completion
+                // callbacks are empty, so a failure of the service call leaves the container without
+                // phrases and nothing is reported.
                 MainThreadCallbackBackgroundAction<IEnumerable<KeyValuePair<long, LanguageEnum>>>.Execute(
                     () =>
                     {
-                        return LanguageService.GetSupportedLanguagesByVersion();
+                        var languages = LanguageService.GetSupportedLanguagesByVersion();
+                        loadSupportedLanguages(languages);
+                        return languages;
                     },
                     x =>
                     {
-                        loadSupportedLanguages(x);
                     },
                     ex =>
                     {
@@ -293,14 +295,21 @@ namespace QuavoZa.Communication.Bumblebee.Language
                         }
                         if( File.Exists( filePath ) )
                         {
-                            // A corrupt cached file makes LanguageRepository fail, which aborts
-                            // the loop for the remaining languages.
-                            var data = File.ReadAllBytes(filePath);
-                            var repo = new LanguageRepository(data);
-                            var provider = new PhraseProviderFromRepository(repo);
-                            lock (phaseProviderByLang)
+                            // A corrupt cached file is removed, so the next start downloads it
+                            // again, and the remaining languages still load.
+                            try
                             {
-                                phaseProviderByLang[lang] = provider;
+                                var data = File.ReadAllBytes(filePath);
+                                var repo = new LanguageRepository(data);
+                                var provider = new PhraseProviderFromRepository(repo);
+                                lock (phaseProviderByLang)
+                                {
+                                    phaseProviderByLang[lang] = provider;
+                                }
+                            }
+                            catch
+                            {
+                                tryClearFolder(dirPath);
                             }
                         }
                     }

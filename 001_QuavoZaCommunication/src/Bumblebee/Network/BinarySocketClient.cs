@@ -25,6 +25,11 @@ namespace QuavoZa.Communication.Bumblebee.Network
 				customHeaders.Add(new KeyValuePair<string, string>(BinaryServerHelper.CLIENT_ID_HEADER, clientId.ToString()));
 			}
 
+			if (callId != 0)
+			{
+				customHeaders.Add(new KeyValuePair<string, string>(BinaryServerHelper.CALL_ID_HEADER, callId.ToString()));
+			}
+
 			var response = HttpBumblebeeClient.PerformRequest(uri, buffer, timeoutHandler, customHeaders.ToArray());
 
 			return response;

@@ -169,6 +169,10 @@ namespace QuavoZa.Communication.Bumblebee.ServiceRelay
 				try
 				{
 					var method = ResolveServiceMethod(commandData.MethodName);
+					if (method == null)
+					{
+						return new BinaryLinkResponse { ErrorMessage = "Unknown method " + commandData.MethodName, ResponseType = BinaryLinkResponseType.ServiceException };
+					}
 					var returndata = method.Invoke(_serviceInstance,
 						RelayHelper.ResolveArgumentTypes(commandData.ArgumentData, method.GetParameters().Select(x => x.ParameterType).ToArray()));
 

@@ -40,7 +40,7 @@ namespace QuavoZa.Communication.Bumblebee.Wide
                         {
                             using (RegistryKey root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32))
                             {
-                                var regKey = root.OpenSubKey("SOFTWARE\\QuavoZa");
+                                using (var regKey = root.OpenSubKey("SOFTWARE\\QuavoZa"))
                                 if (regKey != null)
                                     wideUrlKey = regKey.GetValue("wideUrl");
                             }

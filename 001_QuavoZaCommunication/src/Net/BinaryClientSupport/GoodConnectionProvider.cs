@@ -42,13 +42,13 @@ namespace QuavoZa.Communication.Net.BinaryClientSupport
 			// confirms or replaces it.
 			bestIndex = 0;
 
+			connectionStatusCallbackhandler = connectionStatusCallback;
+
 			BackgroundWorker bw = new BackgroundWorker();
 			bw.DoWork += initInBackground_DoWork;
 			// The initial online check runs off the constructor's thread so creating the provider
 			// does not wait on the network.
 			bw.RunWorkerAsync();
-			
-			connectionStatusCallbackhandler = connectionStatusCallback;
 
 			FeedbackHandler.SetProgress(feedback, "will add to background checking");
 			BackgroundCheckConnection.Add(this);
@@ -63,6 +63,10 @@ namespace QuavoZa.Communication.Net.BinaryClientSupport
 				if (!isCurrentProtocolOnline())
 				{
 					findBetterProtocol();
+				}
+				else
+				{
+					updateStatusAndNotifyIfchanged();
 				}
 			}
 		}
@@ -172,7 +176,8 @@ namespace QuavoZa.Communication.Net.BinaryClientSupport
 
 		/// <summary>
 		/// Tries every other connection first and falls back to the current one only if none of
-		/// them is online. If nothing is online, bestIndex is left unchanged.
+		/// them is online. If nothing is online, bestIndex is cleared and the status becomes
+		/// NoConnection.
 		/// </summary>
 		private void findBetterProtocol()
 		{
@@ -210,6 +215,12 @@ namespace QuavoZa.Communication.Net.BinaryClientSupport
 				updateStatusAndNotifyIfchanged();
 				return;
 			}
+
+			lock (this)
+			{
+				bestIndex = null;
+			}
+			updateStatusAndNotifyIfchanged();
 		}
 		#endregion
 
