@@ -57,10 +57,8 @@ namespace QuavoZa.Startup
                     }
                     for (int r = 0; r < rectangles.Count; r++)
                     {
-                        if (r == rectangleIndex)
-                            g.FillRectangle(new SolidBrush(QuavoZa.Startup.ColorConstants.QuavoZaColor), rectangles[r]);
-                        else
-                            g.FillRectangle(new SolidBrush(Color.Gray), rectangles[r]);
+                        using (var brush = new SolidBrush(r == rectangleIndex ? QuavoZa.Startup.ColorConstants.QuavoZaColor : Color.Gray))
+                            g.FillRectangle(brush, rectangles[r]);
                     }
                 }
             }
@@ -94,7 +92,11 @@ namespace QuavoZa.Startup
             catch { }
             try
             {
-                g.Dispose();
+                // The lock waits for a paint step in progress.
+                lock (this)
+                {
+                    g.Dispose();
+                }
             }
             catch { }
             base.Dispose(disposing);
@@ -120,6 +122,8 @@ namespace QuavoZa.Startup
                 setSize();
             }
             shouldBeRunning = true;
+            // Set here, not only in the worker, so a second Start right after waits for this one.
+            isRunning = true;
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(bw_DoWork);
             bw.RunWorkerAsync();

@@ -106,8 +106,8 @@ namespace  QuavoZa.Startup
                 var userService = new WideUserServiceClient(_wideLink, WideUrl, _clientId, result.AuthenticationResult, result);
                 if (result.UserInfo == null)
                 {
-                    // After a load failure the flag is set but nothing calls back in; the failure
-                    // message shows on the next ShowNextDialog call.
+                    // After a load failure the flag is set and the next step shows the failure
+                    // message.
                     container.ShowProgress("Getting to know you¤", new string[] { "{<Loading>} {<user>} information...¤" });
 
                     MainThreadCallbackBackgroundAction<TryResult<UserInfo>>.Execute(() => userService.GetUserInformation(StartupTranslator.Language), userinfoResult =>
@@ -120,8 +120,9 @@ namespace  QuavoZa.Startup
                         else
                         {
                             userInfoLoadFail = true;
+                            ShowNextDialog();
                         }
-                    }, ex => { userInfoLoadFail = true; }, () => { });
+                    }, ex => { userInfoLoadFail = true; ShowNextDialog(); }, () => { });
                 }
 
                 // Access to system
@@ -248,7 +249,10 @@ namespace  QuavoZa.Startup
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                return new TryResult<WideResponseMessage>(new WideResponseMessage { Text = ex.Message }, false);
+            }
             return new TryResult<WideResponseMessage>(new WideResponseMessage { Text = StartupTranslator.GetText("That does not seem to be the correct {<password>} for this {<user>}. Try again!¤") }, false);
         }
 

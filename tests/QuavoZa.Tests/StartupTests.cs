@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using QuavoZa.Communication;
 using QuavoZa.Startup.Bumblebee;
@@ -19,10 +21,10 @@ namespace QuavoZa.Tests
         {
             var parameters = new DesktopCommandLineParameters();
             KeyValuePair<string, string>[] unknown;
-            CommandLineParser.ParseAndSet(parameters, new[] { "-u", "anna@example.com", "/SystemId", "AB1234", "-l", "Swedish", "-a", "-simulate", "Data Source=x" }, out unknown);
+            CommandLineParser.ParseAndSet(parameters, new[] { "-u", "anna@example.com", "-iu", "554872", "/SystemId", "AB1234", "-l", "Swedish", "-a", "-simulate", "Data Source=x" }, out unknown);
 
             Assert.Equal("anna@example.com", parameters.Username);
-            Assert.Null(parameters.ImpersonateUserID);
+            Assert.Equal("554872", parameters.ImpersonateUserID);
             Assert.Equal("AB1234", parameters.SystemId);
             Assert.Equal(LanguageEnum.Swedish, parameters.Language);
             Assert.True(parameters.ShowAdvancedOptions);
@@ -34,10 +36,73 @@ namespace QuavoZa.Tests
         [Fact]
         public void GetCommandLineArgumentsGivesOnlyWhatDiffersFromTheDefaults()
         {
-            var defaults = new StartupParameters { WideUrl = "http://127.0.0.1/wide/", SystemId = "AB1234" };
+            var defaults = new StartupParameters { WideUrl = "http://127.0.0.1/wide/", SystemId = "AB1234", AcceptTermsOfService = true };
             var current = new StartupParameters(defaults) { ClientId = "My shortcut", ClearLocalCache = true, AcceptTermsOfService = false };
 
-            Assert.Equal("-c \"My shortcut\" -cc", CommandLineParser.GetCommandLineArguments<DesktopCommandLineParameters>(current, defaults));
+            // A false bool whose default is true is written out, so that parsing gives it back.
+            Assert.Equal("-c \"My shortcut\" -cc -at false", CommandLineParser.GetCommandLineArguments<DesktopCommandLineParameters>(current, defaults));
+        }
+
+        [Fact]
+        public void ClearingASystemLeavesOtherSystemsAndItsOwnFilesOutsideTheCache()
+        {
+            var folders = new FolderService();
+            var id = "QZ" + new System.Random().Next(100000, 999999);
+            var own = folders.GetSystemFolders(id, "Flow cache");
+            var sibling = folders.GetSystemFolders(id + "9", "Other");
+            var files = new[] { Path.Combine(own.Cache, "a.txt"), Path.Combine(own.Cache, "sub", "b.txt"), Path.Combine(own.BinaryFiles, "c.dll"), Path.Combine(sibling.Cache, "d.txt") };
+            foreach (var file in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "x");
+            }
+            try
+            {
+                folders.ClearSystemCacheFolder(id, null);
+                Assert.Empty(Directory.GetFileSystemEntries(own.Cache));
+                Assert.True(File.Exists(files[2]));
+                folders.ClearSystemFolder(id, null);
+                Assert.False(File.Exists(files[2]));
+                Assert.True(File.Exists(files[3]));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(own.Cache), true);
+                Directory.Delete(Path.GetDirectoryName(sibling.Cache), true);
+            }
+        }
+
+        [Fact]
+        public void EditStartParametersPutsBackWhatItWroteWhenALaterValueFails()
+        {
+            UiDriver.OnUiThread(() =>
+            {
+                var parameters = new StartupParameters { WideUrl = "http://127.0.0.1/wide/" };
+                using (var window = new EditStartParametersWindow(parameters))
+                {
+                    var boxes = window.Controls.Cast<Control>().SelectMany(x => x.Controls.OfType<TextBox>()).ToArray();
+                    boxes.First(x => x.Text == "http://127.0.0.1/wide/").Text = "http://changed/wide/";
+                    boxes.First(x => x.Text == "0").Text = "not a number";
+                    UiDriver.WhenOpen<Form>(box => { box.Close(); return true; });
+                    typeof(EditStartParametersWindow).GetMethod("CommitAndClose", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null);
+                    Assert.True(window.WasCanceled);
+                    Assert.Equal("http://127.0.0.1/wide/", parameters.WideUrl);
+                }
+            });
+        }
+
+        [Fact]
+        public void LoginPageWithoutSsoParametersGoesOnToThePassword()
+        {
+            UiDriver.OnUiThread(() =>
+            {
+                using (var page = new LoginPage())
+                {
+                    page.Init(new LoginPageParameters(new StartupParameters { Username = "anna@example.com" }, null), () => { }, () => { });
+                    page.Commit();
+                    Assert.Equal("SIGN IN", UiDriver.Find<LauncherButton>(page).Caption);
+                }
+            });
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace QuavoZa.Startup.Bumblebee
         [CommandLine("qw", "QueryWideUrl", "Force user to select Wide Url (address to logon server). Only used for internal test purposes")]
         public bool QueryWideUrl { get; set; }
 
-        [CommandLine("u", "ImpersonateUserID", "Id of user to impersonate", "-u 554872")]
+        [CommandLine("iu", "ImpersonateUserID", "Id of user to impersonate", "-iu 554872")]
         public string ImpersonateUserID { get; set; }
 
         [CommandLine("pe", "PermissionId", "Id of permission for session", "-pe 2234")]

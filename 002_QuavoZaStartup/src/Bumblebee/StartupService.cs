@@ -578,7 +578,8 @@ namespace QuavoZa.Startup.Bumblebee
                 () =>
                 {
                     SystemOpenStatusInfo result;
-                    while ((result = openSystemStatusProvider.GetSystemStatus(systemToProceedWith.System.Key, parameters.Language)).SystemStatus == SystemOnlineStatusEnum.MaintenanceMode)
+                    // An unknown status is polled too, so the caller does not ask again at once.
+                    while ((result = openSystemStatusProvider.GetSystemStatus(systemToProceedWith.System.Key, parameters.Language)).SystemStatus == SystemOnlineStatusEnum.MaintenanceMode || result.SystemStatus == SystemOnlineStatusEnum.UnknownStatus)
                     {
                         System.Threading.Thread.Sleep(SYSTEM_STATUS_POLLING_INTERVAL);
                     }
@@ -917,7 +918,12 @@ namespace QuavoZa.Startup.Bumblebee
                 BinaryFileService.EnsureFilesOnDisk(folderService, ownerProcess, wideFile, userSystem.System.Key, userSystem.System.Text, parameters.DownloadDebugInfo, true);
             }
 
-            var userInfo = wideUser.GetUserInformation(parameters.Language).Result;
+            var userInfoResult = wideUser.GetUserInformation(parameters.Language);
+            if (!userInfoResult.Success)
+            {
+                throw new Exception("Could not load user information for {" + parameters.Username + "}");
+            }
+            var userInfo = userInfoResult.Result;
 
             var wideDataService = new WideLanguageServiceClient(wideSocket, WideServiceHelper.GetServicePageUri(parameters.WideUrl), ownerProcess.ClientId);
 

@@ -107,11 +107,13 @@ namespace QuavoZa.Startup.Bumblebee.CommandLineStuff {
                         var existingValue = existing.GetValue(currentValues, null);
                         var defValue = def.GetValue(defaultValues, null);
                         if (existingValue != null && !existingValue.Equals(defValue)) {
-                            // A true bool becomes a bare flag. A false bool is left out, since a
-                            // missing flag already reads as false.
+                            // A true bool becomes a bare flag. A false bool differs only from a true
+                            // default, so it is written out as false.
                             if (existingValue is bool) {
                                 if ((bool) existingValue) {
                                     args.Add("-" + attribute.Flag);
+                                } else {
+                                    args.Add("-" + attribute.Flag + " false");
                                 }
                             } else {
                                 var text = existingValue.ToString();

@@ -65,9 +65,9 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
             var user = GetUserFolder();
             var systemFolder = Path.Combine(user, systemId);
 
-            // StartsWith also matches sibling systems whose id begins with the same text, and the
-            // cache test looks for "cache" anywhere in the path.
-            var foldersToDelete = (from x in Directory.GetDirectories(user, "*.*", SearchOption.AllDirectories) where x.StartsWith(systemFolder) && x.Contains(CACHE_FOLDER_NAME) select x).ToArray();
+            // A system's root folder is its id followed by "[", so a sibling system whose id begins
+            // with the same text does not match, and only folders named cache are cleared.
+            var foldersToDelete = (from x in Directory.GetDirectories(user, "*.*", SearchOption.AllDirectories) where x.StartsWith(systemFolder + "[") && Path.GetFileName(x) == CACHE_FOLDER_NAME select x).ToArray();
             foreach (var folder in foldersToDelete) {
                 clearFolder(folder, progressFeedback);
             }
@@ -77,7 +77,7 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
             var user = GetUserFolder();
             var systemFolder = Path.Combine(user, systemId);
 
-            var foldersToDelete = (from x in Directory.GetDirectories(user, "*.*", SearchOption.AllDirectories) where x.StartsWith(systemFolder) select x).ToArray();
+            var foldersToDelete = (from x in Directory.GetDirectories(user, "*.*", SearchOption.AllDirectories) where x.StartsWith(systemFolder + "[") select x).ToArray();
             foreach (var folder in foldersToDelete) {
                 clearFolder(folder, progressFeedback);
             }
@@ -85,8 +85,8 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
 
         /// <summary>
         /// Deletes subfolders deepest first, so each folder is empty when Directory.Delete runs.
-        /// The top folder itself is not deleted. The whole pass is retried up to 10 times, and the
-        /// last error is rethrown only if the folder still exists.
+        /// The top folder itself is emptied of its files but not deleted. The whole pass is
+        /// retried up to 10 times, and the last error is rethrown only if the folder still exists.
         /// </summary>
         private void clearFolder(string folder, IProgressFeedback progressFeedback) {
             if (Directory.Exists(folder)) {
@@ -95,9 +95,9 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
                 Exception verySpecificException = null;
                 while (!deletedOk && count < 10) {
                     try {
-                        var directories = Directory.GetDirectories(folder, "*.*", SearchOption.AllDirectories).ToArray();
-                        // Depth is counted by backslashes, so this relies on Windows separators.
-                        var sortedDirectories = (from x in directories orderby x.Split('\\').Length descending select x).ToArray();
+                        var directories = Directory.GetDirectories(folder, "*.*", SearchOption.AllDirectories).Concat(new[] { folder }).ToArray();
+                        // Depth is counted by separators, backslashes or, under Mono, slashes.
+                        var sortedDirectories = (from x in directories orderby x.Split('\\', '/').Length descending select x).ToArray();
                         foreach (var directory in sortedDirectories) {
                             var files = Directory.GetFiles(directory);
                             foreach (var file in files) {
@@ -112,6 +112,10 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
                                     // Exception: Handling is handled elsehwere, since this does not include it: throw;
                                     throw;
                                 }
+                            }
+
+                            if (directory == folder) {
+                                continue;
                             }
 
                             if (progressFeedback != null) {
@@ -165,11 +169,12 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
 
         private static bool IsCurrentlyRunningAsAdmin() {
             var isAdmin = false;    
-            var id = WindowsIdentity.GetCurrent();
-            if (id != null) {
-                var principal = new WindowsPrincipal(id);
-                isAdmin = principal.IsInRole(WindowsBuiltInRole.Administrator);
-                principal = null;
+            using (var id = WindowsIdentity.GetCurrent()) {
+                if (id != null) {
+                    var principal = new WindowsPrincipal(id);
+                    isAdmin = principal.IsInRole(WindowsBuiltInRole.Administrator);
+                    principal = null;
+                }
             }
 
             return isAdmin;

@@ -60,7 +60,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
         }
         public static void ShowCommandLineHelp<T>(IWin32Window owner)
         {
-            var form = new CommandLineHelp();
+            using var form = new CommandLineHelp();
             List<string> lines = new List<string>();
             foreach (var param in CommandLineParser.GetAttributes<T>().OrderBy(x=>x.Name))
             {

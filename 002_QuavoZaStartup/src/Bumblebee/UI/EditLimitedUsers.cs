@@ -81,7 +81,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
                     LimitedUser user = this.listToActivate.SelectedItems[0].Tag as LimitedUser;
 
-                    var form = new ChangePassword(false, parameters, user.Username, userService, otherActions);
+                    using var form = new ChangePassword(false, parameters, user.Username, userService, otherActions);
                     form.ShowDialog(this);
                     if (form.WasChanged)
                     {
@@ -114,7 +114,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
                 LimitedUser user = this.listAllUsers.SelectedItems[0].Tag as LimitedUser;
 
-                var form = new ChangePassword(false, parameters, user.Username, userService, otherActions);
+                using var form = new ChangePassword(false, parameters, user.Username, userService, otherActions);
                 form.ShowDialog(this);
             };
 
@@ -128,7 +128,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
                 LimitedUser user = this.listAllUsers.SelectedItems[0].Tag as LimitedUser;
 
-                var form = new SetUserLanguage(otherActions.LanguageService, new LanguageEnum [] { user.Language }, user.Language, StartupTranslator.GetText("This is where you set the {<user's>} client language.¤"));
+                using var form = new SetUserLanguage(otherActions.LanguageService, new LanguageEnum [] { user.Language }, user.Language, StartupTranslator.GetText("This is where you set the {<user's>} client language.¤"));
                 form.ShowDialog(this);
 
                 // A closed dialog leaves NewSelected empty, and choosing the current language

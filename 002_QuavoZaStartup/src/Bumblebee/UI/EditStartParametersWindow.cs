@@ -74,8 +74,13 @@ namespace QuavoZa.Startup.Bumblebee.UI
             {
                 addedControls.AddRange(GetControls(_startParameters, item.Key, item.Value, 0, panel1.Width - 100, ref i));
             }
+            var removedControls = panel1.Controls.Cast<Control>().ToArray();
             panel1.Controls.Clear();
             panel1.Controls.AddRange(addedControls.ToArray());
+            foreach (var control in removedControls)
+            {
+                control.Dispose();
+            }
         }
 
         /// <summary>
@@ -179,6 +184,8 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
         private void CommitAndClose()
         {
+            var before = CommandLineParser.GetPropertiesWithAttribute(_startParameters).Where(x => x.Key.CanWrite)
+                .Select(x => new KeyValuePair<PropertyInfo, object>(x.Key, x.Key.GetValue(_startParameters))).ToArray();
             try
             {
                 // Write-backs run in panel order, which is description order.
@@ -194,8 +201,12 @@ namespace QuavoZa.Startup.Bumblebee.UI
             }
             catch (Exception ex)
             {
-                // If a write-back fails, the message is shown and the dialog stays open with
-                // WasCanceled still true.
+                // If a write-back fails, the values written before it are put back, the message is
+                // shown and the dialog stays open with WasCanceled still true.
+                foreach (var value in before)
+                {
+                    value.Key.SetValue(_startParameters, value.Value);
+                }
                 MessageBox.Show(this, ex.Message, "QuavoZa", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }

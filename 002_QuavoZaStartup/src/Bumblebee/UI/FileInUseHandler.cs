@@ -43,7 +43,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
         /// </summary>
         public bool QuereyRetryReplaceFile()
         {
-            ForceCloseQuavoZaQuery form = new ForceCloseQuavoZaQuery();
+            using ForceCloseQuavoZaQuery form = new ForceCloseQuavoZaQuery();
             form.ShowDialog(_dialogOwner);
             return !form.WasCanceled;
         }

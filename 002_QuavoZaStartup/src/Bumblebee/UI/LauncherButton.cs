@@ -243,6 +243,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
         {
             isPressed = false;
             updateText(false);
+            base.OnMouseLeave(e);
         }
 
 

@@ -136,8 +136,12 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 
 		private bool IsSsoUser(string user)
 		{
-			// Only a successful lookup means SSO. Any failed result falls through to password
-			// sign-in.
+			// Only a successful lookup means SSO. Any failed result, or parameters without the SSO
+			// lookup, fall through to password sign-in.
+			if (_openWideService == null)
+			{
+				return false;
+			}
 			var result = _openWideService.IsUserSso(user);
 			return result.Success;
 		}
@@ -236,7 +240,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 
 				if (_ssoUser)
 				{
-					var (ssoLoginResult, ssoSessionId, ssoSuccess) = SSOHelper.DoSsoLogin(txtUsername.Text, _wideUrl, (ssoMsg) => _parameters.Message(new WideResponseMessage
+					var (ssoLoginResult, ssoSessionId, ssoSuccess) = SSOHelper.DoSsoLogin(username, _wideUrl, (ssoMsg) => _parameters.Message(new WideResponseMessage
 					{
 						Text = StartupTranslator.GetText(ssoMsg)
 					}));

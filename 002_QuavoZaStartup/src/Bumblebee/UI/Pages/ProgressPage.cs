@@ -35,7 +35,8 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             string[] arr = niceProgressText.ToArray();
 
             // Replacing handleId makes any earlier Init loop still running see a mismatch and
-            // quit, and its listener is removed first so only one stays registered.
+            // quit, and its listener is removed first so only one stays registered. A stopped page
+            // runs again.
             lock (lockHandle)
             {
                 if (handleId != Guid.Empty)
@@ -45,6 +46,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                 }
                 handleId = Guid.NewGuid();
                 handleAtStart = handleId;
+                stopped = false;
             }
 
             MainThreadCallbackBackgroundAction<bool>.Execute(() =>
@@ -74,7 +76,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                         if (stopped || handleAtStart != handleId)
                             return false;
                     }
-                    UIProgressHandler.AddListener(handleId, x => updateProgressText(x));
+                    UIProgressHandler.AddListener(handleAtStart, x => updateProgressText(x));
                 }
 
                 return false;
