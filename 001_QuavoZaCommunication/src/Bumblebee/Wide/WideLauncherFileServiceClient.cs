@@ -54,10 +54,9 @@ namespace QuavoZa.Communication.Bumblebee.Wide
         {
             get
             {
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey("SOFTWARE");
-                if (rk != null)
+                using (RegistryKey software = Registry.LocalMachine.OpenSubKey("SOFTWARE"))
+                using (RegistryKey rk = software?.OpenSubKey("QuavoZa"))
                 {
-                    rk = rk.OpenSubKey("QuavoZa");
                     if (rk != null)
                     {
                         // The empty-string default keeps ToString from ever running on null when

@@ -24,15 +24,26 @@ namespace QuavoZa.Startup.Bumblebee.UI
         public static bool TryKillAllRunningQuavoZaInstancesButThis()
         {
             bool success = true;
-            foreach (Process p in Process.GetProcessesByName("quavoza").Where(x => x.Id != Process.GetCurrentProcess().Id).ToArray())
+            int currentId;
+            using (var current = Process.GetCurrentProcess())
             {
-                try
+                currentId = current.Id;
+            }
+            foreach (Process p in Process.GetProcessesByName("quavoza"))
+            {
+                using (p)
                 {
-                    p.Kill();
-                }
-                catch
-                {
-                    success = false;
+                    try
+                    {
+                        if (p.Id != currentId)
+                        {
+                            p.Kill();
+                        }
+                    }
+                    catch
+                    {
+                        success = false;
+                    }
                 }
             }
             return success;

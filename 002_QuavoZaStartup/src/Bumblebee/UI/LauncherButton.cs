@@ -61,9 +61,11 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 buttonColors = UIConstants.ButtonCold;
 
             using (var g = CreateGraphics())
+            using (var textBrush = new SolidBrush(buttonColors.Text))
             {
                 var headerFont = UIConstants.ButtonHeaderTextFont;
-                g.FillRectangle(new SolidBrush(buttonColors.Background), 0, 0, this.Width, this.Height);
+                using (var background = new SolidBrush(buttonColors.Background))
+                    g.FillRectangle(background, 0, 0, this.Width, this.Height);
                 var y = 7f;
                 if (!string.IsNullOrWhiteSpace(caption))
                 {
@@ -79,13 +81,13 @@ namespace QuavoZa.Startup.Bumblebee.UI
                     switch (TextAlignment)
                     {
                         case HorizontalAlignment.Center:
-                            g.DrawString(caption, headerFont, new SolidBrush(buttonColors.Text), (Width - sizeText.Width) / 2f, headerLineY);
+                            g.DrawString(caption, headerFont, textBrush, (Width - sizeText.Width) / 2f, headerLineY);
                             break;
                         case HorizontalAlignment.Left:
-                            g.DrawString(caption, headerFont, new SolidBrush(buttonColors.Text), 10f, headerLineY);
+                            g.DrawString(caption, headerFont, textBrush, 10f, headerLineY);
                             break;
                         case HorizontalAlignment.Right:
-                            g.DrawString(caption, headerFont, new SolidBrush(buttonColors.Text), Width - sizeText.Width - 10f, headerLineY);
+                            g.DrawString(caption, headerFont, textBrush, Width - sizeText.Width - 10f, headerLineY);
                             break;
                     }
 
@@ -95,13 +97,14 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 {
                     // The description is clipped to a rectangle with a 10 px margin on each side
                     // and wraps within it.
-                    g.DrawString(description, font, new SolidBrush(buttonColors.Text), new RectangleF(10f, y, Width - 20f, this.Height - y));
+                    g.DrawString(description, font, textBrush, new RectangleF(10f, y, Width - 20f, this.Height - y));
                 }
 
                 // The 5 px bar is drawn last so it lies over the background on the left edge.
                 if (isCheched)
                 {
-                    g.FillRectangle(new SolidBrush(buttonColors.CheckedStateBar), 0, 0, 5, this.Height);
+                    using (var bar = new SolidBrush(buttonColors.CheckedStateBar))
+                        g.FillRectangle(bar, 0, 0, 5, this.Height);
                 }
             }
 
