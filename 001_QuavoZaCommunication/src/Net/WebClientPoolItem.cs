@@ -112,8 +112,8 @@ namespace QuavoZa.Communication.Net
 		}
 
 		/// <summary>
-		/// Polls every millisecond, without holding the lock, until a reply, an error or the timeout. The cancelator argument
-		/// is not read here.
+		/// Polls every millisecond, without holding the lock while it waits, until a reply, an error
+		/// or the timeout. The cancelator argument is not read here.
 		/// </summary>
 		internal string GetRawString(string uploadString, TimeSpan timeOut, object selectSocketCancelator)
 		{
