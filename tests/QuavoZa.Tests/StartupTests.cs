@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using QuavoZa.Communication;
 using QuavoZa.Startup.Bumblebee;
@@ -84,7 +83,7 @@ namespace QuavoZa.Tests
                     boxes.First(x => x.Text == "http://127.0.0.1/wide/").Text = "http://changed/wide/";
                     boxes.First(x => x.Text == "0").Text = "not a number";
                     UiDriver.WhenOpen<Form>(box => { box.Close(); return true; });
-                    typeof(EditStartParametersWindow).GetMethod("CommitAndClose", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null);
+                    window.AcceptButton.PerformClick();
                     Assert.True(window.WasCanceled);
                     Assert.Equal("http://127.0.0.1/wide/", parameters.WideUrl);
                 }
