@@ -157,7 +157,7 @@ namespace QuavoZa.Communication.Net
                             // current cache, so it is disposed instead of released.
                             if (connectionCache.InUse(connection))
                             {
-                                connectionCache.TryRelease(connection);
+                                connectionCache.Release(connection);
                             }
                             else
                             {
