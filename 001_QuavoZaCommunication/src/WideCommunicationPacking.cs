@@ -22,7 +22,7 @@ namespace QuavoZa.Communication
         public const int HEADER_SIZE = 6;
         private static void writeHeader(BinaryJoiner bj, PackageTypeEnum type)
         {
-            bj.WriteByte(2);
+            bj.WriteByte(WideTerminal.PROTOCOLL_VERSION);
             bj.WriteByte(Convert.ToByte((int)type));
             bj.Write(new byte[] { 0, 0, 0, 0 }, 0, 4);
         }
@@ -36,7 +36,7 @@ namespace QuavoZa.Communication
 
         public static PackageTypeEnum GetPackageType(byte[] data)
         {
-            if (data[0] == 2) {
+            if (data[0] == WideTerminal.PROTOCOLL_VERSION) {
                 return (PackageTypeEnum)Convert.ToInt32(data[1]);
             }
             List<string> lst = new List<string>();
@@ -47,7 +47,7 @@ namespace QuavoZa.Communication
                 if (lst.Count > 32)
                     break;
             }
-            throw new Exception("Wrong protocoll version. Current version is {" + data[0].ToString() + "} while {" + 2 + "} was expected. {" + string.Join(" ", lst.ToArray()) + "} ");
+            throw new Exception("Wrong protocoll version. Current version is {" + data[0].ToString() + "} while {" + WideTerminal.PROTOCOLL_VERSION + "} was expected. {" + string.Join(" ", lst.ToArray()) + "} ");
         }
         
         public static void SendMessageRequest(out byte[] data, Guid globalUserID, string selectSystemKey, Encryption selectEncryption, Message selectMessage, byte[] selectAddressData)
@@ -74,7 +74,7 @@ namespace QuavoZa.Communication
 
             var tmp16 = new byte[16];
 
-            Buffer.BlockCopy(data, 6, tmp16, 0, tmp16.Length);
+            Buffer.BlockCopy(data, HEADER_SIZE, tmp16, 0, tmp16.Length);
             globalUserID = new Guid(tmp16);
 
             int keyLength = BitConverter.ToInt32(data, 22);
@@ -108,14 +108,14 @@ namespace QuavoZa.Communication
         public static void MessageDownloadRequest(byte[] data, out int keyIndex)
         {
             checkHeader(data, PackageTypeEnum.MessageDownloadRequest);
-            keyIndex = BitConverter.ToInt32(data, 6);
+            keyIndex = BitConverter.ToInt32(data, HEADER_SIZE);
         }
 
         public static void MessageDownloadRequest(byte[] data, Encryption selectEncryption, out int maxMessageCount)
         {
             checkHeader(data, PackageTypeEnum.MessageDownloadRequest);
 
-            var dec = selectEncryption.Decrypt(data, 10, data.Length - 6 - 4);
+            var dec = selectEncryption.Decrypt(data, 10, data.Length - HEADER_SIZE - 4);
             maxMessageCount = int.Parse(Encoding.UTF8.GetString(dec));
         }
 
@@ -148,7 +148,7 @@ namespace QuavoZa.Communication
         {
             checkHeader(data, PackageTypeEnum.MessageDownloadResponse);
 
-            var arrMessagesAndPreferences = BinaryJoiner.ToSeveralArrays(selectEncryption.Decrypt(data, 6, data.Length - 6));
+            var arrMessagesAndPreferences = BinaryJoiner.ToSeveralArrays(selectEncryption.Decrypt(data, HEADER_SIZE, data.Length - HEADER_SIZE));
 
             var arrMessages = BinaryJoiner.ToSeveralArrays(arrMessagesAndPreferences[0]);
             var arrPreferences = BinaryJoiner.ToSeveralArrays(arrMessagesAndPreferences[1]);
@@ -196,16 +196,16 @@ namespace QuavoZa.Communication
         {
             checkHeader(data, PackageTypeEnum.MessageHandleCompleteRequest);
 
-            keyIndex = BitConverter.ToInt32(data, 6);
+            keyIndex = BitConverter.ToInt32(data, HEADER_SIZE);
         }
 
         public static void MessageHandleCompleteRequest(byte[] data, out Guid[] messagesSent, out Guid[] messagesNotSent, Encryption selectEncryption)
         {
             checkHeader(data, PackageTypeEnum.MessageHandleCompleteRequest);
 
-            var keyIndex = BitConverter.ToInt32(data, 6);
+            var keyIndex = BitConverter.ToInt32(data, HEADER_SIZE);
 
-            var dec = selectEncryption.Decrypt(data, 10, data.Length - 6 - 4);
+            var dec = selectEncryption.Decrypt(data, 10, data.Length - HEADER_SIZE - 4);
 
             var arrMessagesAndPreferences = BinaryJoiner.ToSeveralArrays(dec);
 
