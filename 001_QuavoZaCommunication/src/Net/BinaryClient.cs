@@ -260,8 +260,7 @@ namespace QuavoZa.Communication.Net
 
             // Read once more after the loop, so a connection made right at the timeout still
             // counts.
-            Boolean res = Status == ConnectionStatusEnum.Connected;
-            return res;
+            return Status == ConnectionStatusEnum.Connected;
         }
 
         void tryConnectInBackground_DoWork(object sender, DoWorkEventArgs e) {
@@ -347,8 +346,7 @@ namespace QuavoZa.Communication.Net
             UpdateProtocol();
 
             //always pass the cancelator and feed that to the protocol.
-            byte[] res = protocolToUse.GetSendData(buffer, timeOut, new DualCancelator(goodConnectionProvider,selectSocketCancelator), initializationFeedback, feedbackData);
-            return res;
+            return protocolToUse.GetSendData(buffer, timeOut, new DualCancelator(goodConnectionProvider,selectSocketCancelator), initializationFeedback, feedbackData);
         }
 
         /// <summary>
