@@ -94,11 +94,11 @@ namespace QuavoZa.Communication.Net.BinaryClientSupport
 					}
 				}
 				// Testers are called outside the lock so a slow network check does not block Add.
-				callConenctionTesters(carr);								
+				callConnectionTesters(carr);								
 			}
 		}
 
-		private static void callConenctionTesters(IConnectionTester[] arr)
+		private static void callConnectionTesters(IConnectionTester[] arr)
 		{
 			foreach(IConnectionTester conn in arr)
 			{
