@@ -191,7 +191,7 @@ namespace QuavoZa.Startup.Bumblebee.Disk {
             var mainRoot = GetQuavoZaRoot();
             var transformFolder = Path.Combine(mainRoot, "Launcher Transform");
             Directory.CreateDirectory(transformFolder);
-            return Directory.GetFiles(transformFolder, "*.mst");
+            return Directory.GetFiles(transformFolder, "*." + MST_EXTENSION);
         }
     }
 }
