@@ -16,7 +16,7 @@ namespace QuavoZa.Startup.Bumblebee
     {
         private string permissionId;
         private LauncherVersionStateEnum launcherState;
-        private LauncherMetaData launcerMetadata;
+        private LauncherMetaData launcherMetadata;
         private bool launcherMetaDataLoadStarted;
         private IBinaryLink widelink;
         private Uri wideUri;
@@ -289,7 +289,7 @@ namespace QuavoZa.Startup.Bumblebee
             {
                 lock (lockLauncherMetaData)
                 {
-                    return launcerMetadata; 
+                    return launcherMetadata; 
                 }
             }
 
@@ -297,7 +297,7 @@ namespace QuavoZa.Startup.Bumblebee
             {
                 lock (lockLauncherMetaData)
                 {
-                    launcerMetadata = value;
+                    launcherMetadata = value;
                 }
             }
         }

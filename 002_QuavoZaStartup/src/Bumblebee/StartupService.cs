@@ -671,7 +671,7 @@ namespace QuavoZa.Startup.Bumblebee
                     else
                     {
                         var fileInUseHandler = new FileInUseHandler(containerForm);
-                        var queryResult = fileInUseHandler.QuereyRetryReplaceFile();
+                        var queryResult = fileInUseHandler.QueryRetryReplaceFile();
 
                         if (queryResult)
                         {

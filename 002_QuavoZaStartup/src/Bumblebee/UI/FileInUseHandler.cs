@@ -52,7 +52,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
         /// <summary>
         /// True when the user chose retry, false when the dialog was closed any other way.
         /// </summary>
-        public bool QuereyRetryReplaceFile()
+        public bool QueryRetryReplaceFile()
         {
             using ForceCloseQuavoZaQuery form = new ForceCloseQuavoZaQuery();
             form.ShowDialog(_dialogOwner);

@@ -101,7 +101,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 }
 
                 // The 5 px bar is drawn last so it lies over the background on the left edge.
-                if (isCheched)
+                if (isChecked)
                 {
                     using (var bar = new SolidBrush(buttonColors.CheckedStateBar))
                         g.FillRectangle(bar, 0, 0, 5, this.Height);
@@ -175,15 +175,15 @@ namespace QuavoZa.Startup.Bumblebee.UI
             }
         }
 
-        private bool isCheched;
+        private bool isChecked;
         public bool Checked
         {
-            get { return isCheched; }
+            get { return isChecked; }
             set
             {
-                if (isCheched != value)
+                if (isChecked != value)
                 {
-                    isCheched = value;
+                    isChecked = value;
                     updateText();
                 }
             }

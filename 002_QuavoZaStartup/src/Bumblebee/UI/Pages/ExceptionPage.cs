@@ -34,7 +34,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             string text;
 
             // Shared by the busy and timeout cases, which both ask the user to retry later.
-            var tryAgainagainPhrase = "At least one service required to start QuavoZa is unavailable or too busy to serve you right now. Please try again later, contact QuavoZa support if the problem persists. You can find details about the event below.¤";
+            var tryAgainLaterPhrase = "At least one service required to start QuavoZa is unavailable or too busy to serve you right now. Please try again later, contact QuavoZa support if the problem persists. You can find details about the event below.¤";
 
             // Shared by the service-fail and service-exception cases.
             var noServicePhrase = "At least one service required to start QuavoZa is unavailable. Please try again later, contact QuavoZa support if the problem persists. You can find details about the event below.¤";
@@ -48,12 +48,12 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                 {
                     case BinaryLinkResponseType.ServiceBusy :
                         LabelHelper.SetTextAndStyle(lblCaption, "Service is busy¤", LabelHelper.LabelStyleEnum.Header1);
-                        LabelHelper.SetTextAndStyle(lblText, tryAgainagainPhrase, LabelHelper.LabelStyleEnum.Text);
+                        LabelHelper.SetTextAndStyle(lblText, tryAgainLaterPhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
 
                     case BinaryLinkResponseType.Timeout :
                         LabelHelper.SetTextAndStyle(lblCaption, "Service timeout¤", LabelHelper.LabelStyleEnum.Header1);
-                        LabelHelper.SetTextAndStyle(lblText, tryAgainagainPhrase, LabelHelper.LabelStyleEnum.Text);
+                        LabelHelper.SetTextAndStyle(lblText, tryAgainLaterPhrase, LabelHelper.LabelStyleEnum.Text);
                         break;
 
                     case BinaryLinkResponseType.ConnectionFail:
