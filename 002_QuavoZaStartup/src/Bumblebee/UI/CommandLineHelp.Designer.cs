@@ -10,49 +10,49 @@ namespace QuavoZa.Startup.Bumblebee.UI
         /// </summary>
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
-            this.launcherButton1 = new LauncherButton();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.lblCaption = new System.Windows.Forms.Label();
+            this.buttonExit = new LauncherButton();
+            this.txtArguments = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
-            // label1
+            // lblCaption
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 33);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(0, 15);
-            this.label1.TabIndex = 0;
+            this.lblCaption.AutoSize = true;
+            this.lblCaption.Location = new System.Drawing.Point(12, 33);
+            this.lblCaption.Name = "lblCaption";
+            this.lblCaption.Size = new System.Drawing.Size(0, 15);
+            this.lblCaption.TabIndex = 0;
             // 
-            // launcherButton1
+            // buttonExit
             // 
-            this.launcherButton1.Caption = null;
-            this.launcherButton1.Checked = false;
-            this.launcherButton1.Description = null;
-            this.launcherButton1.DialogResult = System.Windows.Forms.DialogResult.None;
-            this.launcherButton1.Location = new System.Drawing.Point(687, 483);
-            this.launcherButton1.Name = "launcherButton1";
-            this.launcherButton1.Size = new System.Drawing.Size(135, 33);
-            this.launcherButton1.TabIndex = 1;
-            this.launcherButton1.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+            this.buttonExit.Caption = null;
+            this.buttonExit.Checked = false;
+            this.buttonExit.Description = null;
+            this.buttonExit.DialogResult = System.Windows.Forms.DialogResult.None;
+            this.buttonExit.Location = new System.Drawing.Point(687, 483);
+            this.buttonExit.Name = "buttonExit";
+            this.buttonExit.Size = new System.Drawing.Size(135, 33);
+            this.buttonExit.TabIndex = 1;
+            this.buttonExit.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
             // 
-            // textBox1
+            // txtArguments
             // 
-            this.textBox1.Font = new System.Drawing.Font("Consolas", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.textBox1.Location = new System.Drawing.Point(12, 72);
-            this.textBox1.Multiline = true;
-            this.textBox1.Name = "textBox1";
-            this.textBox1.ReadOnly = true;
-            this.textBox1.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-            this.textBox1.Size = new System.Drawing.Size(810, 405);
-            this.textBox1.TabIndex = 2;
+            this.txtArguments.Font = new System.Drawing.Font("Consolas", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.txtArguments.Location = new System.Drawing.Point(12, 72);
+            this.txtArguments.Multiline = true;
+            this.txtArguments.Name = "txtArguments";
+            this.txtArguments.ReadOnly = true;
+            this.txtArguments.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+            this.txtArguments.Size = new System.Drawing.Size(810, 405);
+            this.txtArguments.TabIndex = 2;
             // 
             // CommandLineHelp
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 15F);
             this.ClientSize = new System.Drawing.Size(834, 541);
-            this.Controls.Add(this.textBox1);
-            this.Controls.Add(this.launcherButton1);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.txtArguments);
+            this.Controls.Add(this.buttonExit);
+            this.Controls.Add(this.lblCaption);
             this.MaximumSize = new System.Drawing.Size(850, 579);
             this.MinimumSize = new System.Drawing.Size(850, 579);
             this.Name = "CommandLineHelp";
@@ -62,8 +62,8 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
         #endregion
 
-        private LauncherButton launcherButton1;
-        private System.Windows.Forms.TextBox textBox1;
-        private System.Windows.Forms.Label label1;
+        private LauncherButton buttonExit;
+        private System.Windows.Forms.TextBox txtArguments;
+        private System.Windows.Forms.Label lblCaption;
     }
 }

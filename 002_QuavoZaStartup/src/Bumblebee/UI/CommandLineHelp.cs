@@ -18,18 +18,18 @@ namespace QuavoZa.Startup.Bumblebee.UI
         {
             InitializeComponent();
 
-            label1.Font = UIConstants.Header1Font;
-            label1.Text = "Command line arguments";
-            label1.ForeColor = UIConstants.TextColor;
+            lblCaption.Font = UIConstants.Header1Font;
+            lblCaption.Text = "Command line arguments";
+            lblCaption.ForeColor = UIConstants.TextColor;
 
-            launcherButton1.TextAlignment = HorizontalAlignment.Center;
-            launcherButton1.Caption = "EXIT";
-            launcherButton1.Click += (s, e) => Close();
+            buttonExit.TextAlignment = HorizontalAlignment.Center;
+            buttonExit.Caption = "EXIT";
+            buttonExit.Click += (s, e) => Close();
 
             // The same button serves as Accept and Cancel, so both Enter and Escape close the
             // dialog.
-            AcceptButton = launcherButton1;
-            CancelButton = launcherButton1;
+            AcceptButton = buttonExit;
+            CancelButton = buttonExit;
                 
         }
         /// <summary>
@@ -74,7 +74,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
                     lines.Add(new string(' ', 48) + x);
                 lines.Add(string.Empty);
             }
-            form.textBox1.Text = string.Join(Environment.NewLine, lines.ToArray());
+            form.txtArguments.Text = string.Join(Environment.NewLine, lines.ToArray());
             form.ShowDialog(owner);
         }
     }

@@ -33,11 +33,11 @@ namespace QuavoZa.Startup.Bumblebee.UI
         private LauncherButton      cmdActivate;
         private LauncherButton      cmdSetPassword;
         private LauncherButton      cmdLanguage;
-        private ColumnHeader        columnHeader2;
-        private ColumnHeader        columnHeader3;
-        private ColumnHeader        columnHeader1;
-        private ColumnHeader        columnHeader4;
-        private ProgressLine        progressLine1;
+        private ColumnHeader        columnUser;
+        private ColumnHeader        columnSystemAccess;
+        private ColumnHeader        columnUserToActivate;
+        private ColumnHeader        columnLanguage;
+        private ProgressLine        progressLine;
 
         private LimitedUser []  notActivated    = new LimitedUser [0];
         private LimitedUser []  activated       = new LimitedUser [0];
@@ -56,7 +56,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
             _parameters     = parameters;
             _otherActions   = otherActions;
 
-            this.progressLine1.ForeColor = UIConstants.QuavoZaColor;
+            this.progressLine.ForeColor = UIConstants.QuavoZaColor;
 
             LabelHelper.SetTextAndStyle(this.lblAccountsToActivate, "{User accounts} that needs to be activated¤", LabelHelper.LabelStyleEnum.Header2);
             LabelHelper.SetTextAndStyle(this.lblList, "{Limited users}¤", LabelHelper.LabelStyleEnum.Header2);
@@ -168,7 +168,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
             // Cursor and progress line are reset in the final callback, which runs after both
             // success and failure.
             this.Cursor = Cursors.AppStarting;
-            this.progressLine1.Start();
+            this.progressLine.Start();
 
             // The fetch runs in the background and the callbacks run on the UI thread, so the
             // lists may be touched safely here.
@@ -176,7 +176,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 () => _userService.GetLimitedUsers(_parameters.Language),
                 (list) =>
                     {
-                        this.progressLine1.Stop();
+                        this.progressLine.Stop();
                         if (list.Success)
                         {
                             this.notActivated   = list.Result.Where(x => !x.IsActivated).ToArray();
@@ -202,7 +202,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 () =>
                     {
                         this.Cursor = Cursors.Default;
-                        this.progressLine1.Stop();
+                        this.progressLine.Stop();
                     });
         }
 
@@ -290,12 +290,12 @@ namespace QuavoZa.Startup.Bumblebee.UI
             this.lblList                = new Label();
             this.lblAccountsToActivate  = new Label();
             this.listAllUsers           = new LauncherListView();
-            this.columnHeader2          = new ColumnHeader();
-            this.columnHeader3          = new ColumnHeader();
-            this.columnHeader4          = new ColumnHeader();
+            this.columnUser          = new ColumnHeader();
+            this.columnSystemAccess          = new ColumnHeader();
+            this.columnLanguage          = new ColumnHeader();
             this.listToActivate         = new LauncherListView();
-            this.columnHeader1          = new ColumnHeader();
-            this.progressLine1          = new ProgressLine();
+            this.columnUserToActivate          = new ColumnHeader();
+            this.progressLine          = new ProgressLine();
             ((ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();
             // 
@@ -389,7 +389,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
             // 
             // listAllUsers
             // 
-            this.listAllUsers.Columns.AddRange(new ColumnHeader [] { this.columnHeader2, this.columnHeader3, this.columnHeader4 });
+            this.listAllUsers.Columns.AddRange(new ColumnHeader [] { this.columnUser, this.columnSystemAccess, this.columnLanguage });
             this.listAllUsers.FullRowSelect = true;
             this.listAllUsers.HideSelection = false;
             this.listAllUsers.Location = new Point(61, 253);
@@ -400,24 +400,24 @@ namespace QuavoZa.Startup.Bumblebee.UI
             this.listAllUsers.UseCompatibleStateImageBehavior = false;
             this.listAllUsers.View = View.Details;
             // 
-            // columnHeader2
+            // columnUser
             // 
-            this.columnHeader2.Text = "User";
-            this.columnHeader2.Width = 200;
+            this.columnUser.Text = "User";
+            this.columnUser.Width = 200;
             // 
-            // columnHeader3
+            // columnSystemAccess
             // 
-            this.columnHeader3.Text = "System access";
-            this.columnHeader3.Width = 200;
+            this.columnSystemAccess.Text = "System access";
+            this.columnSystemAccess.Width = 200;
             // 
-            // columnHeader4
+            // columnLanguage
             // 
-            this.columnHeader4.Text = "Language";
-            this.columnHeader4.Width = 150;
+            this.columnLanguage.Text = "Language";
+            this.columnLanguage.Width = 150;
             // 
             // listToActivate
             // 
-            this.listToActivate.Columns.AddRange(new ColumnHeader [] { this.columnHeader1 });
+            this.listToActivate.Columns.AddRange(new ColumnHeader [] { this.columnUserToActivate });
             this.listToActivate.FullRowSelect = true;
             this.listToActivate.HideSelection = false;
             this.listToActivate.Location = new Point(61, 58);
@@ -428,23 +428,23 @@ namespace QuavoZa.Startup.Bumblebee.UI
             this.listToActivate.UseCompatibleStateImageBehavior = false;
             this.listToActivate.View = View.Details;
             // 
-            // columnHeader1
+            // columnUserToActivate
             // 
-            this.columnHeader1.Text = "User";
-            this.columnHeader1.Width = 500;
+            this.columnUserToActivate.Text = "User";
+            this.columnUserToActivate.Width = 500;
             // 
-            // progressLine1
+            // progressLine
             // 
-            this.progressLine1.Location = new Point(-1, 467);
-            this.progressLine1.Name = "progressLine1";
-            this.progressLine1.Size = new Size(838, 19);
-            this.progressLine1.TabIndex = 54;
+            this.progressLine.Location = new Point(-1, 467);
+            this.progressLine.Name = "progressLine";
+            this.progressLine.Size = new Size(838, 19);
+            this.progressLine.TabIndex = 54;
             // 
             // EditLimitedUsers
             // 
             this.AutoScaleMode = AutoScaleMode.None;
             this.ClientSize = new Size(834, 542);
-            this.Controls.Add(this.progressLine1);
+            this.Controls.Add(this.progressLine);
             this.Controls.Add(this.cmdLanguage);
             this.Controls.Add(this.cmdSetPassword);
             this.Controls.Add(this.cmdActivate);

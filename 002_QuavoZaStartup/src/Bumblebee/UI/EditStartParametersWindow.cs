@@ -17,10 +17,10 @@ namespace QuavoZa.Startup.Bumblebee.UI
     {
         private object _startParameters;
         private IContainer components;
-        private Panel panel1;
-        private LauncherButton launcherButton1;
-        private Label label1;
-        private LauncherButton launcherButton2;
+        private Panel panelParameters;
+        private LauncherButton buttonCancel;
+        private Label lblCaption;
+        private LauncherButton buttonOK;
         private Label lblversion;
 
         public EditStartParametersWindow()
@@ -38,19 +38,19 @@ namespace QuavoZa.Startup.Bumblebee.UI
             _startParameters = startParameters;
             var cap = StartupTranslator.GetText("{<Edit>} start parameters¤");
             this.Text = cap;
-            LabelHelper.SetTextAndStyle(label1, cap, LabelHelper.LabelStyleEnum.Header1);
+            LabelHelper.SetTextAndStyle(lblCaption, cap, LabelHelper.LabelStyleEnum.Header1);
             LabelHelper.SetTextAndStyle(lblversion, Assembly.GetExecutingAssembly().GetName().Version.ToString(),
                 LabelHelper.LabelStyleEnum.Text);
-            launcherButton1.Caption = StartupTranslator.GetText("{<Cancel>}¤").ToUpper();
-            launcherButton1.TextAlignment = HorizontalAlignment.Center;
-            launcherButton1.Click += (s, e) => Close();
-            launcherButton2.Caption = StartupTranslator.GetText("{<OK>}¤").ToUpper();
-            launcherButton2.TextAlignment = HorizontalAlignment.Center;
-            launcherButton2.Click += (s, e) => CommitAndClose();
-            this.AcceptButton = launcherButton2;
+            buttonCancel.Caption = StartupTranslator.GetText("{<Cancel>}¤").ToUpper();
+            buttonCancel.TextAlignment = HorizontalAlignment.Center;
+            buttonCancel.Click += (s, e) => Close();
+            buttonOK.Caption = StartupTranslator.GetText("{<OK>}¤").ToUpper();
+            buttonOK.TextAlignment = HorizontalAlignment.Center;
+            buttonOK.Click += (s, e) => CommitAndClose();
+            this.AcceptButton = buttonOK;
             // Clicking the header rebuilds the editors from the object's current values, which
             // throws away unsaved edits.
-            label1.Click += (s, e) => FillEditors();
+            lblCaption.Click += (s, e) => FillEditors();
             FillEditors();
             // This is set last, so any close other than a successful OK, including the window's
             // close box, reports a cancel.
@@ -72,11 +72,11 @@ namespace QuavoZa.Startup.Bumblebee.UI
                 .Where((x) => x.Key.Name != "Help")
                 .OrderBy((x) => x.Value.Description).ToArray())
             {
-                addedControls.AddRange(GetControls(_startParameters, item.Key, item.Value, 0, panel1.Width - 100, ref i));
+                addedControls.AddRange(GetControls(_startParameters, item.Key, item.Value, 0, panelParameters.Width - 100, ref i));
             }
-            var removedControls = panel1.Controls.Cast<Control>().ToArray();
-            panel1.Controls.Clear();
-            panel1.Controls.AddRange(addedControls.ToArray());
+            var removedControls = panelParameters.Controls.Cast<Control>().ToArray();
+            panelParameters.Controls.Clear();
+            panelParameters.Controls.AddRange(addedControls.ToArray());
             foreach (var control in removedControls)
             {
                 control.Dispose();
@@ -189,7 +189,7 @@ namespace QuavoZa.Startup.Bumblebee.UI
             try
             {
                 // Write-backs run in panel order, which is description order.
-                foreach (Control item in panel1.Controls)
+                foreach (Control item in panelParameters.Controls)
                 {
                     if (item.Tag is Action)
                     {
@@ -222,51 +222,51 @@ namespace QuavoZa.Startup.Bumblebee.UI
 
         private void InitializeComponent()
         {
-            this.panel1 = new System.Windows.Forms.Panel();
-            this.launcherButton1 = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
-            this.label1 = new System.Windows.Forms.Label();
-            this.launcherButton2 = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
+            this.panelParameters = new System.Windows.Forms.Panel();
+            this.buttonCancel = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
+            this.lblCaption = new System.Windows.Forms.Label();
+            this.buttonOK = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
             this.lblversion = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
-            // panel1
+            // panelParameters
             // 
-            this.panel1.AutoScroll = true;
-            this.panel1.Location = new System.Drawing.Point(12, 72);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(810, 405);
-            this.panel1.TabIndex = 0;
+            this.panelParameters.AutoScroll = true;
+            this.panelParameters.Location = new System.Drawing.Point(12, 72);
+            this.panelParameters.Name = "panelParameters";
+            this.panelParameters.Size = new System.Drawing.Size(810, 405);
+            this.panelParameters.TabIndex = 0;
             // 
-            // launcherButton1
+            // buttonCancel
             // 
-            this.launcherButton1.Caption = null;
-            this.launcherButton1.Checked = false;
-            this.launcherButton1.Description = null;
-            this.launcherButton1.DialogResult = System.Windows.Forms.DialogResult.None;
-            this.launcherButton1.Location = new System.Drawing.Point(687, 483);
-            this.launcherButton1.Name = "launcherButton1";
-            this.launcherButton1.Size = new System.Drawing.Size(135, 33);
-            this.launcherButton1.TabIndex = 4;
-            this.launcherButton1.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+            this.buttonCancel.Caption = null;
+            this.buttonCancel.Checked = false;
+            this.buttonCancel.Description = null;
+            this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.None;
+            this.buttonCancel.Location = new System.Drawing.Point(687, 483);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new System.Drawing.Size(135, 33);
+            this.buttonCancel.TabIndex = 4;
+            this.buttonCancel.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
             // 
-            // label1
+            // lblCaption
             // 
-            this.label1.Location = new System.Drawing.Point(12, 33);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(519, 36);
-            this.label1.TabIndex = 3;
+            this.lblCaption.Location = new System.Drawing.Point(12, 33);
+            this.lblCaption.Name = "lblCaption";
+            this.lblCaption.Size = new System.Drawing.Size(519, 36);
+            this.lblCaption.TabIndex = 3;
             // 
-            // launcherButton2
+            // buttonOK
             // 
-            this.launcherButton2.Caption = null;
-            this.launcherButton2.Checked = false;
-            this.launcherButton2.Description = null;
-            this.launcherButton2.DialogResult = System.Windows.Forms.DialogResult.None;
-            this.launcherButton2.Location = new System.Drawing.Point(546, 483);
-            this.launcherButton2.Name = "launcherButton2";
-            this.launcherButton2.Size = new System.Drawing.Size(135, 33);
-            this.launcherButton2.TabIndex = 5;
-            this.launcherButton2.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+            this.buttonOK.Caption = null;
+            this.buttonOK.Checked = false;
+            this.buttonOK.Description = null;
+            this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.None;
+            this.buttonOK.Location = new System.Drawing.Point(546, 483);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(135, 33);
+            this.buttonOK.TabIndex = 5;
+            this.buttonOK.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
             // 
             // lblversion
             // 
@@ -282,10 +282,10 @@ namespace QuavoZa.Startup.Bumblebee.UI
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(834, 542);
             this.Controls.Add(this.lblversion);
-            this.Controls.Add(this.launcherButton2);
-            this.Controls.Add(this.panel1);
-            this.Controls.Add(this.launcherButton1);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.buttonOK);
+            this.Controls.Add(this.panelParameters);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.lblCaption);
             this.Name = "EditStartParametersWindow";
             this.Text = "EditStartParametersWindow";
             this.ResumeLayout(false);

@@ -60,12 +60,12 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
                     // Sets the same caption that the line above assigned, and also applies the
                     // header style.
                     LabelHelper.SetTextAndStyle(lblLinkCaption, doc.AcceptCaption, LabelHelper.LabelStyleEnum.Header1);
-                    LabelHelper.SetTextAndStyle(linkLabel1, "Read the full {Terms of Service} here¤");
+                    LabelHelper.SetTextAndStyle(linkTermsOfService, "Read the full {Terms of Service} here¤");
                     LabelHelper.SetTextAndStyle(lblSomeNiceText, "Welcome to QuavoZa! QuavoZa is a leading tool for return on operational reliability for manufacturing. This outstanding software is offered as a part of the QuavoZa cloud based services. In order to use this fabulous service, you need to accept the Terms of service. For more information on QuavoZa, please visit www.product.example.¤", LabelHelper.LabelStyleEnum.Text);
                     panelLink.Visible = true;
                     txtDocText.Visible = false;
                     lblDocCaption.Visible = false;
-                    linkLabel1.Click += (s, e) =>
+                    linkTermsOfService.Click += (s, e) =>
                     {
                         // Only absolute http or https addresses are opened; anything else makes
                         // the click do nothing, so no other scheme is passed to Process.Start.
@@ -126,7 +126,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.txtDocText = new System.Windows.Forms.TextBox();
             this.panelLink = new System.Windows.Forms.Panel();
             this.lblSomeNiceText = new System.Windows.Forms.Label();
-            this.linkLabel1 = new System.Windows.Forms.LinkLabel();
+            this.linkTermsOfService = new System.Windows.Forms.LinkLabel();
             this.lblLinkCaption = new System.Windows.Forms.Label();
             this.panelLink.SuspendLayout();
             this.SuspendLayout();
@@ -166,7 +166,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             // panelLink
             // 
             this.panelLink.Controls.Add(this.lblSomeNiceText);
-            this.panelLink.Controls.Add(this.linkLabel1);
+            this.panelLink.Controls.Add(this.linkTermsOfService);
             this.panelLink.Controls.Add(this.lblLinkCaption);
             this.panelLink.Location = new System.Drawing.Point(228, 41);
             this.panelLink.Name = "panelLink";
@@ -181,14 +181,14 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.lblSomeNiceText.TabIndex = 34;
             this.lblSomeNiceText.Text = "caption";
             // 
-            // linkLabel1
+            // linkTermsOfService
             // 
-            this.linkLabel1.Location = new System.Drawing.Point(3, 163);
-            this.linkLabel1.Name = "linkLabel1";
-            this.linkLabel1.Size = new System.Drawing.Size(179, 15);
-            this.linkLabel1.TabIndex = 33;
-            this.linkLabel1.TabStop = true;
-            this.linkLabel1.Text = "Read the full Terms of Service here";
+            this.linkTermsOfService.Location = new System.Drawing.Point(3, 163);
+            this.linkTermsOfService.Name = "linkTermsOfService";
+            this.linkTermsOfService.Size = new System.Drawing.Size(179, 15);
+            this.linkTermsOfService.TabIndex = 33;
+            this.linkTermsOfService.TabStop = true;
+            this.linkTermsOfService.Text = "Read the full Terms of Service here";
             // 
             // lblLinkCaption
             // 
@@ -219,7 +219,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
         private System.Windows.Forms.TextBox txtDocText;
         private System.Windows.Forms.Panel panelLink;
         private System.Windows.Forms.Label lblLinkCaption;
-        private System.Windows.Forms.LinkLabel linkLabel1;
+        private System.Windows.Forms.LinkLabel linkTermsOfService;
         private System.Windows.Forms.Label lblSomeNiceText;
         #endregion Automatically added by Designer ////////////////////////////////////////////////////////////////////
     }

@@ -124,13 +124,13 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             chkShowDetails.Text = StartupTranslator.GetText("Show details¤");
             chkShowDetails.Checked = false;
             // Details start hidden and follow the checkbox from then on.
-            textBox1.Visible = false;
-            chkShowDetails.CheckedChanged += (s, e) => textBox1.Visible = chkShowDetails.Checked;
+            txtDetails.Visible = false;
+            chkShowDetails.CheckedChanged += (s, e) => txtDetails.Visible = chkShowDetails.Checked;
 
             // Entries are separated by a blank line, e.g. two exceptions give "A\r\n\r\nB"; a
             // single entry gets no separator.
             text = string.Join(Environment.NewLine + Environment.NewLine, list.ToArray());
-            textBox1.Text = text;
+            txtDetails.Text = text;
         }
 
         #region Automatically added by Designer ///////////////////////////////////////////////////////////////////////
@@ -156,7 +156,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.lblCaption = new System.Windows.Forms.Label();
             this.lblText = new System.Windows.Forms.Label();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.txtDetails = new System.Windows.Forms.TextBox();
             this.buttonProceed = new QuavoZa.Startup.Bumblebee.UI.LauncherButton();
             this.chkShowDetails = new System.Windows.Forms.CheckBox();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
@@ -185,15 +185,15 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.buttonProceed.TabIndex = 33;
             this.buttonProceed.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
             // 
-            // textBox1
+            // txtDetails
             // 
-            this.textBox1.Font = new System.Drawing.Font("Consolas", 9F);
-            this.textBox1.Location = new System.Drawing.Point(96, 131);
-            this.textBox1.Multiline = true;
-            this.textBox1.Name = "textBox1";
-            this.textBox1.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-            this.textBox1.Size = new System.Drawing.Size(706, 179);
-            this.textBox1.TabIndex = 3;
+            this.txtDetails.Font = new System.Drawing.Font("Consolas", 9F);
+            this.txtDetails.Location = new System.Drawing.Point(96, 131);
+            this.txtDetails.Multiline = true;
+            this.txtDetails.Name = "txtDetails";
+            this.txtDetails.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+            this.txtDetails.Size = new System.Drawing.Size(706, 179);
+            this.txtDetails.TabIndex = 3;
             // 
             // lblText
             // 
@@ -226,7 +226,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.chkShowDetails);
             this.Controls.Add(this.buttonProceed);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.txtDetails);
             this.Controls.Add(this.lblText);
             this.Controls.Add(this.lblCaption);
             this.Controls.Add(this.pictureBox1);
@@ -241,7 +241,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
         private System.Windows.Forms.PictureBox pictureBox1;
         private System.Windows.Forms.Label lblCaption;
         private System.Windows.Forms.Label lblText;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox txtDetails;
         private LauncherButton buttonProceed;
         private System.Windows.Forms.CheckBox chkShowDetails;
 

@@ -35,7 +35,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 		private TextBox txtUsername;
 		private Label lblPassword;
 		private Label lblUsername;
-		private WebBrowser webBrowser1;
+		private WebBrowser browserFeed;
 		private LauncherButton buttonSignIn;
 		private Label lblLoggingIn;
 		private Label lblEmail;
@@ -180,10 +180,10 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 						txtUsername.Enabled = false;
 					}
 
-					webBrowser1.Url = new Uri(_parameters.LauncherMetaData.FeedUrl, UriKind.Absolute);
+					browserFeed.Url = new Uri(_parameters.LauncherMetaData.FeedUrl, UriKind.Absolute);
 					// Every navigation inside the embedded browser is cancelled. Only absolute
 					// http/https links, never res: ones, go to the default browser.
-					webBrowser1.Navigating += (s, e) =>
+					browserFeed.Navigating += (s, e) =>
 					{
 						e.Cancel = true;
 						if (e.Url != null && e.Url.Scheme != "res" && IsWebLink(e.Url))
@@ -350,7 +350,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 			this.txtUsername = new System.Windows.Forms.TextBox();
 			this.lblPassword = new System.Windows.Forms.Label();
 			this.lblUsername = new System.Windows.Forms.Label();
-			this.webBrowser1 = new System.Windows.Forms.WebBrowser();
+			this.browserFeed = new System.Windows.Forms.WebBrowser();
 			this.lblLoggingIn = new System.Windows.Forms.Label();
 			this.lblEmail = new System.Windows.Forms.Label();
 			this.SuspendLayout();
@@ -429,16 +429,16 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 			this.lblUsername.TabIndex = 20;
 			this.lblUsername.Text = "username";
 			// 
-			// webBrowser1
+			// browserFeed
 			// 
-			this.webBrowser1.Dock = System.Windows.Forms.DockStyle.Left;
-			this.webBrowser1.Location = new System.Drawing.Point(0, 0);
-			this.webBrowser1.MinimumSize = new System.Drawing.Size(20, 23);
-			this.webBrowser1.Name = "webBrowser1";
-			this.webBrowser1.ScriptErrorsSuppressed = true;
-			this.webBrowser1.Size = new System.Drawing.Size(556, 387);
-			this.webBrowser1.TabIndex = 17;
-			this.webBrowser1.TabStop = false;
+			this.browserFeed.Dock = System.Windows.Forms.DockStyle.Left;
+			this.browserFeed.Location = new System.Drawing.Point(0, 0);
+			this.browserFeed.MinimumSize = new System.Drawing.Size(20, 23);
+			this.browserFeed.Name = "browserFeed";
+			this.browserFeed.ScriptErrorsSuppressed = true;
+			this.browserFeed.Size = new System.Drawing.Size(556, 387);
+			this.browserFeed.TabIndex = 17;
+			this.browserFeed.TabStop = false;
 			// 
 			// lblLoggingIn
 			// 
@@ -473,7 +473,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
 			this.Controls.Add(this.linkForgotPassword);
 			this.Controls.Add(this.txtPassword);
 			this.Controls.Add(this.txtUsername);
-			this.Controls.Add(this.webBrowser1);
+			this.Controls.Add(this.browserFeed);
 			this.Controls.Add(this.lblPassword);
 			this.Controls.Add(this.lblUsername);
 			this.Name = "LoginPage";

@@ -46,9 +46,9 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
       optDefault.Checked = true;
       txtUrl.Text = parameters.WideUrl;
 
-      launcherButton1.Caption = StartupTranslator.GetText("CONTINUE¤");
-      launcherButton1.TextAlignment = HorizontalAlignment.Center;
-      launcherButton1.Click += delegate(object s, EventArgs e) { Commit(); };
+      buttonContinue.Caption = StartupTranslator.GetText("CONTINUE¤");
+      buttonContinue.TextAlignment = HorizontalAlignment.Center;
+      buttonContinue.Click += delegate(object s, EventArgs e) { Commit(); };
     }
 
     public void Commit()
@@ -81,7 +81,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
     private System.Windows.Forms.RadioButton optDefault;
     private System.Windows.Forms.RadioButton optCustom;
     private System.Windows.Forms.TextBox txtUrl;
-    private LauncherButton launcherButton1;
+    private LauncherButton buttonContinue;
 
     protected override void Dispose(bool disposing)
     {
@@ -97,7 +97,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
       this.optDefault = new System.Windows.Forms.RadioButton();
       this.optCustom = new System.Windows.Forms.RadioButton();
       this.txtUrl = new System.Windows.Forms.TextBox();
-      this.launcherButton1 = new LauncherButton();
+      this.buttonContinue = new LauncherButton();
       this.SuspendLayout();
       // 
       // optDefault
@@ -130,24 +130,24 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
       this.txtUrl.Size = new System.Drawing.Size(410, 23);
       this.txtUrl.TabIndex = 5;
       // 
-      // launcherButton1
+      // buttonContinue
       // 
-      this.launcherButton1.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
-      this.launcherButton1.Caption = "Continue";
-      this.launcherButton1.Checked = false;
-      this.launcherButton1.Description = null;
-      this.launcherButton1.DialogResult = System.Windows.Forms.DialogResult.None;
-      this.launcherButton1.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-      this.launcherButton1.Location = new System.Drawing.Point(591, 443);
-      this.launcherButton1.Name = "launcherButton1";
-      this.launcherButton1.Size = new System.Drawing.Size(135, 38);
-      this.launcherButton1.TabIndex = 6;
-      this.launcherButton1.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
+      this.buttonContinue.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
+      this.buttonContinue.Caption = "Continue";
+      this.buttonContinue.Checked = false;
+      this.buttonContinue.Description = null;
+      this.buttonContinue.DialogResult = System.Windows.Forms.DialogResult.None;
+      this.buttonContinue.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+      this.buttonContinue.Location = new System.Drawing.Point(591, 443);
+      this.buttonContinue.Name = "buttonContinue";
+      this.buttonContinue.Size = new System.Drawing.Size(135, 38);
+      this.buttonContinue.TabIndex = 6;
+      this.buttonContinue.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
       // 
       // WideUrl
       // 
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
-      this.Controls.Add(this.launcherButton1);
+      this.Controls.Add(this.buttonContinue);
       this.Controls.Add(this.txtUrl);
       this.Controls.Add(this.optCustom);
       this.Controls.Add(this.optDefault);
@@ -156,7 +156,7 @@ namespace QuavoZa.Startup.Bumblebee.UI.Pages
       this.Controls.SetChildIndex(this.optDefault, 0);
       this.Controls.SetChildIndex(this.optCustom, 0);
       this.Controls.SetChildIndex(this.txtUrl, 0);
-      this.Controls.SetChildIndex(this.launcherButton1, 0);
+      this.Controls.SetChildIndex(this.buttonContinue, 0);
       this.ResumeLayout(false);
       this.PerformLayout();
     }
