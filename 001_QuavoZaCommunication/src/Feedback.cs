@@ -15,11 +15,11 @@ namespace QuavoZa.Communication
     {
       // Neither part is checked for null; each one is used only by the members that pass calls to
       // it.
-      _q = qm;
-      _p = pf;
+      _messageQuestionFeedback = qm;
+      _progressFeedback = pf;
     }
-    private IMessageQuestionFeedback _q;
-    private IProgressFeedback _p;
+    private IMessageQuestionFeedback _messageQuestionFeedback;
+    private IProgressFeedback _progressFeedback;
 
     #region IFeedback Members
 
@@ -30,7 +30,7 @@ namespace QuavoZa.Communication
     public void FeedbackMessage(string s)
     {
       // Passes the call on unchanged; a null question handler would throw here.
-      _q.FeedbackMessage(s);
+      _messageQuestionFeedback.FeedbackMessage(s);
     }
 
     /// <summary>
@@ -40,7 +40,7 @@ namespace QuavoZa.Communication
     /// <returns>The anser, either an okay or a cancel</returns>
     public FeedbackAnswerEnum FeedbackQuestion(string s)
     {
-      return _q.FeedbackQuestion(s);
+      return _messageQuestionFeedback.FeedbackQuestion(s);
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ namespace QuavoZa.Communication
     public void FeedbackProgress(string s)
     {
       // Passes the call on unchanged; a null progress handler would throw here.
-      _p.FeedbackProgress(s);
+      _progressFeedback.FeedbackProgress(s);
     }
     #endregion
   }

@@ -304,15 +304,15 @@ namespace QuavoZa.Communication.Net
         /// slow search does not block HoldAddress or UnholdAddress.
         /// </summary>
         void UpdateProtocol() {
-            bool retriveNewGoodProtocol;
+            bool retrieveNewGoodProtocol;
             IProtocol protocolToUse;
             lock (this) {
                 // With no hold set, holdAddressUntil stays at MinValue, so every call asks the
                 // provider again.
-                retriveNewGoodProtocol = (this.protocolToUse == null || DateTime.Now > holdAddressUntil);
+                retrieveNewGoodProtocol = (this.protocolToUse == null || DateTime.Now > holdAddressUntil);
                 protocolToUse = this.protocolToUse;
             }
-            if (retriveNewGoodProtocol) {
+            if (retrieveNewGoodProtocol) {
                 // On failure the cached protocol is left as it was.
                 if (!goodConnectionProvider.TryGetGoodProtocol(out protocolToUse))
                     throw new NoConnectionException();
