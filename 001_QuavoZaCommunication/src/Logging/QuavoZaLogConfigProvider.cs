@@ -50,16 +50,13 @@ namespace QuavoZa.Communication.Logging
                     // "C:\logs\app.log" gives folder "C:\" and file "logs\app.log", which Combine
                     // rejoins as "C:\logs\app.log".
                     var parts = rawFolder.Split("\\".ToCharArray(), 2);
-                    var x1 = parts[0];
-                    var x2 = parts[1];
-                    folder = x1 + "\\";
-                    fileName = x2;
+                    folder = parts[0] + "\\";
+                    fileName = parts[1];
                 }
                 else
                 {
-                    var x1 = rawFolder;
                     folder = "";
-                    fileName = x1;
+                    fileName = rawFolder;
                 }
                 if (string.IsNullOrEmpty(folder))
                 {
