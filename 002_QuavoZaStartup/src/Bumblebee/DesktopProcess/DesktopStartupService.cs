@@ -17,12 +17,10 @@ namespace QuavoZa.Startup.Bumblebee.DesktopProcess
   {
     internal static string GetBasePath()
     {
-      string codeBase2 = AppDomain.CurrentDomain.BaseDirectory;
-      UriBuilder uri = new UriBuilder(codeBase2);
+      UriBuilder uri = new UriBuilder(AppDomain.CurrentDomain.BaseDirectory);
       // Unescaping turns sequences such as %20 back into spaces; GetDirectoryName drops the last
       // segment, so the trailing slash of the base directory yields the directory itself.
-      string path = Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path));
-      return path;
+      return Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path));
     }
 
     public static void StartQuavoZa(string[] commandLineArguments, Action exitCallback, bool showParameterEditor)
